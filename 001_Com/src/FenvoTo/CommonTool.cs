@@ -12,7 +12,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
 using System.Xml.Serialization;
-using Com.FenvoTo.ZipLib.Zip;
+using ICSharpCode.SharpZipLib.Zip;
 using System.Net.Sockets;
 using System.Net.NetworkInformation;
 using Microsoft.VisualBasic;

@@ -64,7 +64,7 @@ namespace Com.FenvoTo
                 }
                 if(strSql.IndexOf("substr")>-1 || strSql.IndexOf("SUBSTR") > -1)
                 {
-                    strSql = strSql.Replace("substr","SUBSTRING");
+                    strSql = strSql.Replace("substr","SUBSTR");
                     strSql = strSql.Replace("SUBSTR", "SUBSTRING");
                 }
                 if(strSql.IndexOf("length(") > -1 || strSql.IndexOf("LENGTH(") > -1)
@@ -588,7 +588,7 @@ namespace Com.FenvoTo
         /// <param name="strSql"></param>
         /// <param name="args"></param>
         /// <returns></returns>
-        public DataTable ExecuteQueryReturnTable(string strSql, dynamic args)
+        public DataTable ExecuteQueryReturnTable(string strSql, dynamic args = null)
         {
             DateTime beginTime = DateTime.Now;
             #region 同步锁
@@ -628,7 +628,7 @@ namespace Com.FenvoTo
         /// <param name="strSql"></param>
         /// <param name="args"></param>
         /// <returns></returns>
-        public DataTable ExecuteQuery(IDbCommand cmd, string strSql, dynamic args)
+        public DataTable ExecuteQuery(IDbCommand cmd, string strSql, dynamic args = null)
         {
             IDataAdapter adapter = null;
             try

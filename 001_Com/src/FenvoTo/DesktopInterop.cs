@@ -3,11 +3,6 @@ using System.Windows.Forms;
 
 namespace Com.FenvoTo
 {
-    public enum TabType
-    {
-        Message,
-        Print,
-    }
     public static class DesktopInterop
     {
         #region 委托声明

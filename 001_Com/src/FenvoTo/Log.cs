@@ -145,7 +145,7 @@ namespace Com.FenvoTo
                 }
             }
         }
-        public static void WriteLog(Data.E_LOG_SOURCE source, string content, string userID = "", string memo = "")
+        public static void WriteLog(E_LOG_SOURCE source, string content, string userID = "", string memo = "")
         {
             // Operation records are kept only once a store is selected; with store ID 0 the call
             // does nothing.

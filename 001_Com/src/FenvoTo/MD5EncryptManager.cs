@@ -20,7 +20,7 @@ namespace Com.FenvoTo
             else
             {
                 string md5 =   MD5EncryptManager.HashPasswordForStoringInConfigFile(source, "MD5").ToLower();
-                return mode == MD5EncryptType.Bit16 ? md5.Substring(8, 16) : md5;
+                return mode == MD5EncryptType.十六位 ? md5.Substring(8, 16) : md5;
             }
         }
 

@@ -18,10 +18,12 @@ namespace Com.FenvoTo
         #region 成员变量
 
         /// <summary>
-        /// The array is empty, so InitDatabase runs no statements on a new file. Any CREATE
-        /// statements added here run in array order, once, only when the file is first created.
+        /// The CREATE statements run in array order, once, only when the file is first created.
         /// </summary>
-        private static string[] CREATETABLESQLS = new string[] { };
+        private static string[] CREATETABLESQLS = new string[] {
+            "CREATE TABLE SysGroupUser (UID TEXT PRIMARY KEY, TrueName TEXT, StoreID INTEGER, IsManager INTEGER, IsEnable INTEGER)",
+            "CREATE TABLE LoginInfo (UserID TEXT, LogoutTime TEXT, Status INTEGER)"
+        };
 
         #endregion
         #region+ Server -

@@ -1,5 +1,5 @@
 using System;
-using Com.FenvoTo.ZipLib.Zip;
+using ICSharpCode.SharpZipLib.Zip;
 using System.IO;
 
 namespace Com.FenvoTo.ZipLib
@@ -23,9 +23,8 @@ namespace Com.FenvoTo.ZipLib
 
             // Only an empty string falls back to the current directory.
             if (pathToDecompressTo == "") pathToDecompressTo = Directory.GetCurrentDirectory();
-            // Entry paths are appended to this string directly, so on non-Unix systems it must end
-            // with a backslash.
-            if (Environment.OSVersion.Platform != PlatformID.Unix && !pathToDecompressTo.EndsWith(@"\")) pathToDecompressTo += "\\";
+            // Entry paths are appended to this string directly, so it must end with a separator.
+            if (!pathToDecompressTo.EndsWith(Path.DirectorySeparatorChar.ToString())) pathToDecompressTo += Path.DirectorySeparatorChar;
 
             string baseFullPath = WithTrailingSeparator(Path.GetFullPath(pathToDecompressTo));
 

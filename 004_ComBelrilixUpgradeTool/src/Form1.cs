@@ -144,7 +144,7 @@ namespace Com.Belrilix.UpgradeTool
 				   return;
 			   setUpgradeInfo("下载成功，正在解压缩文件...");
 			   setProgressBar(20);
-			   string UnzipPath=Path.GetTempPath()+"Preordain\\"+FileName.Substring(0,FileName.LastIndexOf("."))+"\\unzip";
+			   string UnzipPath=Path.GetTempPath()+"Preordain"+Path.DirectorySeparatorChar+FileName.Substring(0,FileName.LastIndexOf("."))+Path.DirectorySeparatorChar+"unzip";
 			   try
 			   {
 			   		UnZipFile.UnZip(tempPath,UnzipPath);
@@ -199,21 +199,21 @@ namespace Com.Belrilix.UpgradeTool
 			try
 			{
 				setUpgradeInfo("正在删除旧的备份文件...");
-				string bakFilePath=Environment.GetFolderPath(System.Environment.SpecialFolder.Personal)+"\\dalvedexPreordain\\BAK"+DateTime.Now.ToString("yyyyMMdd");
-				this.DeleteBakFiles(Environment.GetFolderPath(System.Environment.SpecialFolder.Personal)+"\\dalvedexPreordain");
+				string bakFilePath=Environment.GetFolderPath(System.Environment.SpecialFolder.Personal)+Path.DirectorySeparatorChar+"dalvedexPreordain"+Path.DirectorySeparatorChar+"BAK"+DateTime.Now.ToString("yyyyMMdd");
+				this.DeleteBakFiles(Environment.GetFolderPath(System.Environment.SpecialFolder.Personal)+Path.DirectorySeparatorChar+"dalvedexPreordain");
 				setUpgradeInfo("正在备份文件...");
 				if(Directory.Exists(bakFilePath)) bakFilePath+=DateTime.Now.ToString("HHmmss");
 				if(!Directory.Exists(bakFilePath))
 					 Directory.CreateDirectory(bakFilePath);
-				FileInfo f1=new FileInfo(Application.StartupPath+"\\PreordainUpgradeTool.exe");
+				FileInfo f1=new FileInfo(Application.StartupPath+Path.DirectorySeparatorChar+"PreordainUpgradeTool.exe");
 				if(f1.Exists)
 				{
-					f1.CopyTo(bakFilePath+"\\PreordainUpgradeTool.exe");
+					f1.CopyTo(bakFilePath+Path.DirectorySeparatorChar+"PreordainUpgradeTool.exe");
 				}
-				FileInfo f2=new FileInfo(Application.StartupPath+"\\CanYin.db");
+				FileInfo f2=new FileInfo(Application.StartupPath+Path.DirectorySeparatorChar+"CanYin.db");
 				if(f2.Exists)
 				{
-					f2.CopyTo(bakFilePath+"\\CanYin.db");
+					f2.CopyTo(bakFilePath+Path.DirectorySeparatorChar+"CanYin.db");
 				}
 			}
 			catch(Exception ex)
@@ -233,7 +233,7 @@ namespace Com.Belrilix.UpgradeTool
 				setUpgradeInfo("正在更新文件...");
 				CopyDir(sourcePath,Application.StartupPath);
 			    
-				this.DeleteFolder(Application.StartupPath+"\\patch");
+				this.DeleteFolder(Application.StartupPath+Path.DirectorySeparatorChar+"patch");
 				isSuccess=true;
 			}
 			catch(Exception ex)
@@ -332,7 +332,7 @@ namespace Com.Belrilix.UpgradeTool
 		private string DownLoadFile()
 		{
 			setUpgradeInfo("正在下载文件...");
-			string tempPath=Path.GetTempPath()+"Preordain\\";
+			string tempPath=Path.GetTempPath()+"Preordain"+Path.DirectorySeparatorChar;
 			if(!Directory.Exists(tempPath))
 				Directory.CreateDirectory(tempPath);
 			string tempFile=tempPath+FileName;
@@ -417,7 +417,7 @@ namespace Com.Belrilix.UpgradeTool
 				{
 					if (folder.Exists)
 					{
-						string outputPath = diDestination.FullName + "\\" + folder.FullName.Remove(0, diSource.FullName.Length);
+						string outputPath = diDestination.FullName + Path.DirectorySeparatorChar + folder.FullName.Remove(0, diSource.FullName.Length);
 						if (!Directory.Exists(outputPath))
 							Directory.CreateDirectory(outputPath);
 					}
@@ -428,7 +428,7 @@ namespace Com.Belrilix.UpgradeTool
 				{
 					if (file.Exists)
 					{
-						string outputPath = diDestination.FullName + "\\" + file.FullName.Remove(0, diSource.FullName.Length);
+						string outputPath = diDestination.FullName + Path.DirectorySeparatorChar + file.FullName.Remove(0, diSource.FullName.Length);
 						if (Overwrite)
 							file.CopyTo(outputPath, true);
 						else
@@ -453,13 +453,13 @@ namespace Com.Belrilix.UpgradeTool
 			try
 			{
 				setUpgradeInfo("正在删除缓存文件，请耐心等待...");
-				if(Directory.Exists(Application.StartupPath+"\\cache"))
+				if(Directory.Exists(Application.StartupPath+Path.DirectorySeparatorChar+"cache"))
 				{
 					for(int i=0;i<5;i++)
 					{
-						if(System.IO.File.Exists(Application.StartupPath+"\\cache\\data_"+i.ToString()))
+						if(System.IO.File.Exists(Application.StartupPath+Path.DirectorySeparatorChar+"cache"+Path.DirectorySeparatorChar+"data_"+i.ToString()))
 						{
-							System.IO.File.Delete(Application.StartupPath+"\\cache\\data_"+i.ToString());
+							System.IO.File.Delete(Application.StartupPath+Path.DirectorySeparatorChar+"cache"+Path.DirectorySeparatorChar+"data_"+i.ToString());
 						}
 					}
 				}

@@ -1,11 +1,13 @@
 using System;
+using System.Threading;
 using Com.Dalvedex.Data;
 using Com.FenvoTo;
+using Com.VelsaTia;
 
 namespace Example
 {
     /// <summary>
-    /// Uses the library the way the main client does: settings, log, local database.
+    /// Uses the library the way the main client does: settings, log, local database, printing.
     /// </summary>
     class Program
     {
@@ -19,6 +21,24 @@ namespace Example
             DataManager.Instance.Insert("SysGroupUser", new string[] { JsonTool.Serialize(user) });
             Console.WriteLine(DataManager.Instance.ExecuteQuery("SELECT UID, TrueName, StoreID FROM SysGroupUser WHERE UID = ?", new object[] { user.UID }));
             Console.WriteLine("manager: " + UserManager.ManagerUser.TrueName);
+
+            // A receipt on the printer of the "localprinter" setting.
+            string receipt = string.Join("\r\n", new[] {
+                "[text]align=1&size=3&bold=1&text=菜么么餐厅",
+                "桌号：A3    人数：2",
+                "宫保鸡丁 x1          32.00",
+                "[text]align=2&size=0&bold=1&text=合计：32.00",
+                "[tiaoma]code=39&text=20261213001",
+                "[qr]align=1&times=4&text=order:20261213001",
+                "[pic]align=1&name=logo.png",
+                "[beep]count=2&leap=1&type=0",
+                "[cutpage]",
+                "[openqianxiang]" });
+            Printer.PrintContents("local", new[] { receipt });
+            Thread.Sleep(500);
+            for (int i = 0; i < 100 && Printer.IsPrinting; i++)
+                Thread.Sleep(100);
+            Console.WriteLine("printers: " + Printer.GetPrintersStatus());
         }
     }
 }

@@ -1,5 +1,4 @@
 using Com.FenvoTo;
-using ThoughtWorks.QRCode.Codec;
 
 namespace Com.VelsaTia
 {

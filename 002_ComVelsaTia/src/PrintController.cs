@@ -5,7 +5,7 @@ namespace Com.VelsaTia
     /// <summary>
     /// 打印机控制器,控制打印机执行特定的命令
     /// </summary>
-    public abstract class PrintController : IPrintController
+    public abstract partial class PrintController : IPrintController
     {
 
         protected BasePrinterClass printer;

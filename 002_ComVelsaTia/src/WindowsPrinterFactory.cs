@@ -1,4 +1,4 @@
-using Com.VelsaTia.Printer;
+using Com.VelsaTia.Printst;
 
 
 

@@ -3,7 +3,7 @@ using System;
 
 
 
-using Com.VelsaTia.Printer;
+using Com.VelsaTia.Printst;
 
 using System.Threading;
 

@@ -11,7 +11,7 @@ namespace Com.VelsaTia.Templete
         /// The path is resolved once, against the working directory at type initialization, so a
         /// later change of working directory is not followed.
         /// </summary>
-        private static string configFilePath = Directory.GetCurrentDirectory() + "\\fastReportPrint.config";
+        private static string configFilePath = Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar + "fastReportPrint.config";
 
         public static DataTable GetReportSetting(string reportType)
         {

@@ -13,6 +13,15 @@ namespace Example
     {
         static void Main(string[] args)
         {
+            if (args.Length == 2 && args[0] == "printserver")
+            {
+                // The print server side: jobs sent by clients print on this program's printer.
+                PrintServerListener server = PrintServerListener.Start(args[1]);
+                Console.WriteLine("print server on " + args[1] + ", Enter stops it");
+                Console.ReadLine();
+                server.Stop();
+                return;
+            }
             Console.WriteLine("LoginMode = " + Settings.GetLocalSettings("LoginMode", "-1"));
             Log.WriteLog("example started");
             Console.WriteLine("log written to " + Settings.ApplicationRootPath + "log");

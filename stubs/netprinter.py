@@ -1,17 +1,43 @@
 #!/usr/bin/env python3
 """Stand-in for a network receipt or label printer (raw TCP, port 9100 on a real one).
 
-Listens on 127.0.0.1:PORT and appends every byte it receives to OUTFILE, one connection
-after another, the way the printer's raw port takes a job.
+Listens on 127.0.0.1:PORT and appends every byte it receives to OUTFILE, one connection after
+another, the way the printer's raw port takes a job. It answers the status requests of the
+printer controllers as a printer in the given STATE would:
 
-usage: netprinter.py PORT OUTFILE
+  request                       normal        paperout      coveropen     offline
+  GS r 1        (通用)          00            0C            00            no answer
+  DLE 06 1      (爱印)          09            11            11            no answer
+  DLE 06 2      (爱印, errors)  01            04            08            no answer
+  GS a n        (新北洋, 芯烨)  10 00 00 00   10 00 0C 00   30 00 00 00   no answer
+
+usage: netprinter.py PORT OUTFILE [normal|paperout|coveropen|offline]
 """
 import socket
 import sys
 
+ANSWERS = {
+    "normal": {b"\x1dr\x01": b"\x00", b"\x10\x06\x01": b"\x09", b"\x10\x06\x02": b"\x01", b"\x1da": b"\x10\x00\x00\x00"},
+    "paperout": {b"\x1dr\x01": b"\x0c", b"\x10\x06\x01": b"\x11", b"\x10\x06\x02": b"\x04", b"\x1da": b"\x10\x00\x0c\x00"},
+    "coveropen": {b"\x1dr\x01": b"\x00", b"\x10\x06\x01": b"\x11", b"\x10\x06\x02": b"\x08", b"\x1da": b"\x30\x00\x00\x00"},
+    "offline": {},
+}
+
+
+def answer(data, answers):
+    """The answers to the requests in data, in the order they came."""
+    reply = b""
+    for i in range(len(data)):
+        for request, status in answers.items():
+            # GS a takes one more byte, the status it enables.
+            if data.startswith(request, i) and (request != b"\x1da" or i + 2 < len(data)):
+                reply += status
+    return reply
+
 
 def main():
     port, out = int(sys.argv[1]), sys.argv[2]
+    answers = ANSWERS[sys.argv[3] if len(sys.argv) > 3 else "normal"]
     server = socket.socket(socket.AF_INET, socket.SOCK_STREAM)
     server.setsockopt(socket.SOL_SOCKET, socket.SO_REUSEADDR, 1)
     server.bind(("127.0.0.1", port))
@@ -25,6 +51,9 @@ def main():
                     break
                 with open(out, "ab") as f:
                     f.write(data)
+                reply = answer(data, answers)
+                if reply:
+                    conn.sendall(reply)
 
 
 if __name__ == "__main__":

@@ -20,13 +20,10 @@ public class ExampleAndReportTests
     [Fact]
     public void ExamplePrintsAReceiptOnTheSerialPrinterOfItsSettings()
     {
-        string sep = Path.DirectorySeparatorChar.ToString();
-        string built = AppDomain.CurrentDomain.BaseDirectory.Replace(sep + "tests" + sep, sep + "example" + sep);
-        string dir = Path.Combine(Path.GetTempPath(), "example" + Guid.NewGuid().ToString("N"));
+        string dir = PrintTest.CopyExample();
         Process socat = null, reader = null;
         try
         {
-            Start("cp", "-r \"" + built + "\" \"" + dir + "\"").WaitForExit();
             socat = Start("socat", "pty,raw,echo=0,link=" + dir + "/ttyA pty,raw,echo=0,link=" + dir + "/ttyB");
             PrintTest.WaitUntil(() => File.Exists(dir + "/ttyB"));
             reader = Start("sh", "-c \"exec cat ttyB > serial.bin\"", dir);

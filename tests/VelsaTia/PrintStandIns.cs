@@ -93,6 +93,16 @@ static class PrintTest
         return text.SelectMany(c => c < 256 ? new[] { (byte)c } : Gb.GetBytes(c.ToString())).ToArray();
     }
 
+    /// <summary>A copy of the example's build folder, to run it with settings of its own.</summary>
+    public static string CopyExample()
+    {
+        string sep = Path.DirectorySeparatorChar.ToString();
+        string built = AppDomain.CurrentDomain.BaseDirectory.Replace(sep + "tests" + sep, sep + "example" + sep);
+        string dir = Path.Combine(Path.GetTempPath(), "example" + Guid.NewGuid().ToString("N"));
+        Process.Start("cp", "-r \"" + built + "\" \"" + dir + "\"").WaitForExit();
+        return dir;
+    }
+
     public static int Count(byte[] data, string text)
     {
         byte[] pattern = Bytes(text);

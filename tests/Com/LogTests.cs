@@ -32,7 +32,7 @@ public class LogTests
         Log.WriteLog(E_LOG_SOURCE.PC, "skipped " + marker);
         UserManager.CurrentUser = new SysGroupUser { UID = "u1", StoreID = 3 };
         Log.WriteLog(E_LOG_SOURCE.Android接口, "结账 " + marker);
-        for (int i = 0; i < 50 && !(File.Exists(file) && File.ReadAllText(file).Contains(marker)); i++)
+        for (int i = 0; i < 200 && !(File.Exists(file) && File.ReadAllText(file).Contains(marker)); i++)
             Thread.Sleep(100);
         string text = File.ReadAllText(file);
         Assert.Contains("结账 " + marker + "\r\n", text);

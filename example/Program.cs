@@ -1,13 +1,15 @@
 using System;
 using System.Threading;
 using Com.Dalvedex.Data;
+using Com.Dalvedex.Windows.LaiDianTong;
 using Com.FenvoTo;
 using Com.VelsaTia;
 
 namespace Example
 {
     /// <summary>
-    /// Uses the library the way the main client does: settings, log, local database, printing.
+    /// Uses the library the way the main client does: settings, log, local database, printing,
+    /// the caller-ID box.
     /// </summary>
     class Program
     {
@@ -31,7 +33,24 @@ namespace Example
             Console.WriteLine(DataManager.Instance.ExecuteQuery("SELECT UID, TrueName, StoreID FROM SysGroupUser WHERE UID = ?", new object[] { user.UID }));
             Console.WriteLine("manager: " + UserManager.ManagerUser.TrueName);
 
-            // A receipt on the printer of the "localprinter" setting.
+            if (Printer.GetPrinterData("local") != null)
+                PrintReceipt();
+
+            if (Settings.GetLocalSettings("useLaiDianTong", "0") == "1")
+            {
+                DesktopInterop.OnLoadUrl += url => Console.WriteLine(url);
+                LaiDianTongCommon.OpenLaiDianTongDevice();
+                Console.WriteLine("caller ID box " + Settings.GetLocalSettings("ldtBand", "海风") + " open, Enter stops it");
+                Console.ReadLine();
+                LaiDianTongCommon.CloseLaiDianTongDevice();
+            }
+        }
+
+        /// <summary>
+        /// A receipt on the printer of the "localprinter" setting.
+        /// </summary>
+        static void PrintReceipt()
+        {
             string receipt = string.Join("\r\n", new[] {
                 "[text]align=1&size=3&bold=1&text=菜么么餐厅",
                 "桌号：A3    人数：2",

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Com.FenvoTo;
-using Com.Dalvedex.Service;
 using System.Windows.Forms;
 using System.Diagnostics;
 
@@ -15,7 +14,7 @@ namespace Com.Dalvedex.Windows.LaiDianTong
         /// <summary>
         /// 文件路径
         /// </summary>
-        public static string filePath = Environment.CurrentDirectory + "\\";
+        public static string filePath = Environment.CurrentDirectory + Path.DirectorySeparatorChar;
         //文件名称
         public static string fileName = "CID.txt";
         //备份文件名称
@@ -52,7 +51,7 @@ namespace Com.Dalvedex.Windows.LaiDianTong
                 {
                     // Creates an empty file when none exists yet, so the file the vendor tool
                     // writes is in place before it starts.
-                    File.CreateText(filePath + fileName);
+                    File.CreateText(filePath + fileName).Close();
                 }
                 //清空备份文件
                 if (File.Exists(filePath + fileNameBak))

@@ -2,7 +2,6 @@ using System;
 
 using System.Windows.Forms;
 using Com.FenvoTo;
-using Com.Dalvedex.Service;
 namespace Com.Dalvedex.Windows.LaiDianTong
 {
     /// <summary>
@@ -77,13 +76,13 @@ namespace Com.Dalvedex.Windows.LaiDianTong
                     // Calls arrive on watcher or SDK threads, so the window is changed through the
                     // UI thread. BeginInvoke does not wait, and the number is passed on without
                     // waiting for the window.
-                    Common.DesktopInterop.FormInstance.BeginInvoke((MethodInvoker)delegate
+                    DesktopInterop.FormInstance.BeginInvoke((MethodInvoker)delegate
                     {
                         // Only a minimized window is maximized; a normal or maximized window is
                         // left as it is.
-                        if (Common.DesktopInterop.FormInstance.WindowState == FormWindowState.Minimized)
+                        if (DesktopInterop.FormInstance.WindowState == FormWindowState.Minimized)
                         {
-                            Common.DesktopInterop.FormInstance.WindowState = FormWindowState.Maximized;
+                            DesktopInterop.FormInstance.WindowState = FormWindowState.Maximized;
 
                         }
                     }
@@ -108,7 +107,7 @@ namespace Com.Dalvedex.Windows.LaiDianTong
                 {
                     if (phone.Length >= 12)
                         phone = phone.Substring(phone.Length - 11, 11);
-                    JavaScriptInterop.Instance.loadUrl("javascript:InsertPhoneCallRecord('" + phone + "')");
+                    DesktopInterop.LoadUrl("javascript:InsertPhoneCallRecord('" + phone + "')");
 
                 }
                 else
@@ -117,7 +116,7 @@ namespace Com.Dalvedex.Windows.LaiDianTong
                     // pattern is only logged.
                     if (System.Text.RegularExpressions.Regex.IsMatch(phone, regTel))
                     {
-                        JavaScriptInterop.Instance.loadUrl("javascript:InsertPhoneCallRecord('" + phone + "')");
+                        DesktopInterop.LoadUrl("javascript:InsertPhoneCallRecord('" + phone + "')");
                     }
                 }
             }

@@ -1,4 +1,7 @@
+using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using Com.FenvoTo;
 using Xunit;
 
@@ -18,5 +21,32 @@ static class TestSettings
     public static void Clear()
     {
         File.Delete(FilePath);
+    }
+}
+
+static class TestTools
+{
+    public static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    public static void WaitUntil(System.Func<bool> condition, int seconds = 20)
+    {
+        for (int i = 0; i < seconds * 20 && !condition(); i++)
+            System.Threading.Thread.Sleep(50);
+    }
+
+    /// <summary>Runs a program to its end and gives what it printed.</summary>
+    public static string Run(string file, string args)
+    {
+        var p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true });
+        string output = p.StandardOutput.ReadToEnd();
+        p.WaitForExit();
+        return output;
     }
 }

@@ -41,12 +41,6 @@ public class CallerIdTests : IDisposable
         return "javascript:InsertPhoneCallRecord('" + number + "')";
     }
 
-    private static void WaitUntil(Func<bool> condition)
-    {
-        for (int i = 0; i < 200 && !condition(); i++)
-            Thread.Sleep(50);
-    }
-
     private static string LogText()
     {
         string log = Settings.ApplicationRootPath + "log" + Path.DirectorySeparatorChar + DateTime.Now.ToString("yyyyMMdd") + ".txt";
@@ -62,18 +56,18 @@ public class CallerIdTests : IDisposable
         string cid = Path.Combine(Environment.CurrentDirectory, "CID.txt");
 
         File.AppendAllText(cid, "2026-12-13 10:00,13800138000,1\r\n");
-        WaitUntil(() => Urls().Length > 0);
+        TestTools.WaitUntil(() => Urls().Length > 0);
         Assert.Equal(new[] { Call("13800138000") }, Urls());
 
         string marker = "2026-12-13 10:01," + Guid.NewGuid().ToString("N").Substring(0, 9) + ",1";
         File.AppendAllText(cid, marker + "\r\n");
-        WaitUntil(() => LogText().Contains("来电通电话:" + marker.Split(',')[1]));
+        TestTools.WaitUntil(() => LogText().Contains("来电通电话:" + marker.Split(',')[1]));
         File.AppendAllText(cid, "2026-12-13 10:02,010-12345678,1\r\n");
-        WaitUntil(() => Urls().Length > 1);
+        TestTools.WaitUntil(() => Urls().Length > 1);
         Assert.Equal(new[] { Call("13800138000"), Call("010-12345678") }, Urls());
 
         LaiDianTongCommon.CloseLaiDianTongDevice();
-        WaitUntil(() => Process.GetProcessesByName("Genius").Length == 0);
+        TestTools.WaitUntil(() => Process.GetProcessesByName("Genius").Length == 0);
         Assert.Empty(Process.GetProcessesByName("Genius"));
     }
 
@@ -84,9 +78,9 @@ public class CallerIdTests : IDisposable
         LaiDianTongCommon.OpenLaiDianTongDevice();
         string calls = Path.Combine(Environment.CurrentDirectory, BriSDKLib.CallsFile);
         File.AppendAllText(calls, "013912345678\n");
-        WaitUntil(() => Urls().Length > 0);
+        TestTools.WaitUntil(() => Urls().Length > 0);
         File.AppendAllText(calls, "013912345678\n0755-87654321\n");
-        WaitUntil(() => Urls().Length > 1);
+        TestTools.WaitUntil(() => Urls().Length > 1);
         Assert.Equal(new[] { Call("13912345678"), Call("0755-87654321") }, Urls());
     }
 
@@ -101,17 +95,17 @@ public class CallerIdTests : IDisposable
         var ui = new Thread(() => Application.Run(form));
         ui.SetApartmentState(ApartmentState.STA);
         ui.Start();
-        WaitUntil(() => form.IsHandleCreated);
+        TestTools.WaitUntil(() => form.IsHandleCreated);
         DesktopInterop.FormInstance = form;
         try
         {
             Func<FormWindowState> state = () => (FormWindowState)form.Invoke((Func<FormWindowState>)(() => form.WindowState));
             form.Invoke((Action)(() => form.WindowState = FormWindowState.Minimized));
-            WaitUntil(() => state() == FormWindowState.Minimized);
+            TestTools.WaitUntil(() => state() == FormWindowState.Minimized);
             Assert.Equal(FormWindowState.Minimized, state());
             LaiDianTongCommon.getLaiDianTongPhone("13600000000");
             // The code asks for Maximized; from the iconic state Mono and openbox give a normal window.
-            WaitUntil(() => state() != FormWindowState.Minimized);
+            TestTools.WaitUntil(() => state() != FormWindowState.Minimized);
             Assert.NotEqual(FormWindowState.Minimized, state());
             Assert.Equal(new[] { Call("13600000000") }, Urls());
         }

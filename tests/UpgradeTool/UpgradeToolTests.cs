@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using ICSharpCode.SharpZipLib.Zip;
@@ -39,32 +38,15 @@ public class UpgradeToolTests : IDisposable
         Directory.Delete(root, true);
     }
 
-    private static int FreePort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
-    }
-
-    private static string Run(string file, string args)
-    {
-        var p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true });
-        string output = p.StandardOutput.ReadToEnd();
-        p.WaitForExit();
-        return output;
-    }
-
     private static void Click(string text)
     {
         for (int i = 0; i < 150; i++)
         {
-            foreach (string id in Run("xdotool", "search --onlyvisible --name .").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries))
+            foreach (string id in TestTools.Run("xdotool", "search --onlyvisible --name .").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                if (Run("xdotool", "getwindowname " + id).Trim() == text)
+                if (TestTools.Run("xdotool", "getwindowname " + id).Trim() == text)
                 {
-                    Run("xdotool", "mousemove --window " + id + " 10 10 click 1");
+                    TestTools.Run("xdotool", "mousemove --window " + id + " 10 10 click 1");
                     return;
                 }
             }
@@ -101,7 +83,7 @@ public class UpgradeToolTests : IDisposable
             }
         }
         byte[] zipBytes = zip.ToArray();
-        int port = FreePort();
+        int port = TestTools.FreePort();
         var server = new HttpListener();
         server.Prefixes.Add("http://127.0.0.1:" + port + "/");
         server.Start();
@@ -118,7 +100,7 @@ public class UpgradeToolTests : IDisposable
         File.WriteAllText(Path.Combine(app, "cache", "data_0"), "");
         File.WriteAllText(Path.Combine(app, "cache", "data_7"), "");
         File.Copy("/bin/sh", Path.Combine(app, "upgdummy"));
-        Run("chmod", "+x " + Path.Combine(app, "upgdummy"));
+        TestTools.Run("chmod", "+x " + Path.Combine(app, "upgdummy"));
         var running = Process.Start(new ProcessStartInfo(Path.Combine(app, "upgdummy"), "-c \"read x\"") { UseShellExecute = false, RedirectStandardInput = true });
 
         RunTool("http://127.0.0.1:" + port + "/update.zip");
@@ -142,7 +124,7 @@ public class UpgradeToolTests : IDisposable
     [Fact]
     public void FailedDownloadShowsTheErrorAndCloses()
     {
-        RunTool("http://127.0.0.1:" + FreePort() + "/update.zip");
+        RunTool("http://127.0.0.1:" + TestTools.FreePort() + "/update.zip");
         Click("升级");
         Click("OK");
         Assert.True(tool.WaitForExit(60000));

@@ -25,7 +25,7 @@ public class ExampleAndReportTests
         try
         {
             socat = Start("socat", "pty,raw,echo=0,link=" + dir + "/ttyA pty,raw,echo=0,link=" + dir + "/ttyB");
-            PrintTest.WaitUntil(() => File.Exists(dir + "/ttyB"));
+            TestTools.WaitUntil(() => File.Exists(dir + "/ttyB"));
             reader = Start("sh", "-c \"exec cat ttyB > serial.bin\"", dir);
             File.WriteAllText(dir + "/settings.json", "{\"localprinter\":{\"PrinterID\":\"serial\",\"PrinterType\":3,\"PortName\":\"" + dir + "/ttyA\",\"BaudRate\":9600}}");
 
@@ -37,7 +37,7 @@ public class ExampleAndReportTests
 
             Assert.Contains("\"TrueName\":\"店长\"", output);
             Assert.Contains("printers: [{\"PrinterID\":\"serial\",\"IsNormal\":true,\"State\":\"打印正常\"}]", output);
-            PrintTest.WaitUntil(() => PrintTest.Count(File.ReadAllBytes(dir + "/serial.bin"), PrintTest.Cmd.CmdQianXiang()) > 0);
+            TestTools.WaitUntil(() => PrintTest.Count(File.ReadAllBytes(dir + "/serial.bin"), PrintTest.Cmd.CmdQianXiang()) > 0);
             byte[] data = File.ReadAllBytes(dir + "/serial.bin");
             Assert.Equal(1, PrintTest.Count(data, "菜么么餐厅\n"));
             Assert.Equal(1, PrintTest.Count(data, PrintTest.Cmd.CmdCutPage() + PrintTest.Cmd.CmdQianXiang()));

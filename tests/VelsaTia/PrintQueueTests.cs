@@ -16,7 +16,7 @@ public class PrintQueueTests : IDisposable
     public void Dispose()
     {
         Printer.isRunning = true;
-        PrintTest.WaitUntil(() => !Printer.IsPrinting);
+        TestTools.WaitUntil(() => !Printer.IsPrinting);
         standIn.Dispose();
         TestSettings.Clear();
     }
@@ -24,14 +24,14 @@ public class PrintQueueTests : IDisposable
     private void HoldQueue()
     {
         Printer.isRunning = false;
-        PrintTest.WaitUntil(() => !Printer.IsPrinting);
+        TestTools.WaitUntil(() => !Printer.IsPrinting);
     }
 
     private void ReleaseQueueAndPrint(string last)
     {
         Printer.isRunning = true;
         Printer.PrintContents(id, new[] { last });
-        PrintTest.WaitUntil(() => PrintTest.Count(standIn.Received, last) > 0);
+        TestTools.WaitUntil(() => PrintTest.Count(standIn.Received, last) > 0);
     }
 
     [Fact]
@@ -62,7 +62,7 @@ public class PrintQueueTests : IDisposable
         Printer.PrintEventHanler handler = (sender, e) => seen.Add(e.Status);
         Printer.PrintStatusChanged += handler;
         Printer.PrintContents(id, new[] { "离线单" });
-        PrintTest.WaitUntil(() => Printer.GetPrintersStatus().Contains("打印异常"), 10);
+        TestTools.WaitUntil(() => Printer.GetPrintersStatus().Contains("打印异常"), 10);
         Assert.True(Printer.IsPrinting);
         Assert.Contains("{\"PrinterID\":\"" + id + "\",\"IsNormal\":false,\"State\":\"打印异常\"}", Printer.GetPrintersStatus());
         Printer.OnPrintStatusChanged();
@@ -70,7 +70,7 @@ public class PrintQueueTests : IDisposable
         Printer.PrintStatusChanged -= handler;
 
         standIn.Start();
-        PrintTest.WaitUntil(() => !Printer.IsPrinting);
+        TestTools.WaitUntil(() => !Printer.IsPrinting);
         Assert.Equal(1, PrintTest.Count(standIn.Received, "离线单"));
         Assert.Contains("{\"PrinterID\":\"" + id + "\",\"IsNormal\":true,\"State\":\"打印正常\"}", Printer.GetPrintersStatus());
     }
@@ -79,8 +79,8 @@ public class PrintQueueTests : IDisposable
     public void FailedReprintIsNotRetried()
     {
         Printer.PrintContents(id, new[] { "补打失败" }, "reprint-2");
-        PrintTest.WaitUntil(() => Printer.GetPrintersStatus().Contains("{\"PrinterID\":\"" + id + "\",\"IsNormal\":false"), 10);
-        PrintTest.WaitUntil(() => !Printer.IsPrinting);
+        TestTools.WaitUntil(() => Printer.GetPrintersStatus().Contains("{\"PrinterID\":\"" + id + "\",\"IsNormal\":false"), 10);
+        TestTools.WaitUntil(() => !Printer.IsPrinting);
         standIn.Start();
         ReleaseQueueAndPrint("之后");
         Assert.Equal(0, PrintTest.Count(standIn.Received, "补打失败"));

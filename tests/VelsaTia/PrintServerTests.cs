@@ -14,7 +14,7 @@ public class PrintServerTests : IDisposable
 {
     private readonly NetPrinterStandIn clientPrinter = new NetPrinterStandIn().Start();
     private readonly NetPrinterStandIn serverPrinter = new NetPrinterStandIn().Start();
-    private readonly int serverPort = NetPrinterStandIn.FreePort();
+    private readonly int serverPort = TestTools.FreePort();
     private readonly string id = "client" + Guid.NewGuid().ToString("N");
     private string serverDir;
     private Process server;
@@ -60,12 +60,12 @@ public class PrintServerTests : IDisposable
     {
         StartServer();
         Assert.True(Printer.PrintContents(id, new[] { "服务器单" }));
-        PrintTest.WaitUntil(() => PrintTest.Count(serverPrinter.Received, "服务器单") > 0);
+        TestTools.WaitUntil(() => PrintTest.Count(serverPrinter.Received, "服务器单") > 0);
 
         Assert.Equal("True", Post(new object[] { id, new[] { "同一单" }, "mark-1", "" }));
         Assert.Equal("True", Post(new object[] { id, new[] { "同一单" }, "mark-1", "" }));
         Assert.Equal("True", Post(new object[] { id, new[] { "下一单" }, "mark-2", "" }));
-        PrintTest.WaitUntil(() => PrintTest.Count(serverPrinter.Received, "下一单") > 0);
+        TestTools.WaitUntil(() => PrintTest.Count(serverPrinter.Received, "下一单") > 0);
 
         byte[] printed = serverPrinter.Received;
         Assert.Equal(1, PrintTest.Count(printed, "服务器单"));
@@ -80,7 +80,7 @@ public class PrintServerTests : IDisposable
         Func<int> tries = () => File.Exists(log) ? PrintTest.Count(File.ReadAllBytes(log), "PrintServer PrintServerSync():\r\nSystem.Net.WebException") : 0;
         int before = tries();
         Assert.True(Printer.PrintContents(id, new[] { "本机单" }));
-        PrintTest.WaitUntil(() => PrintTest.Count(clientPrinter.Received, "本机单") > 0);
+        TestTools.WaitUntil(() => PrintTest.Count(clientPrinter.Received, "本机单") > 0);
         Assert.Equal(1, PrintTest.Count(clientPrinter.Received, "本机单"));
         Assert.Equal(3, tries() - before);
     }

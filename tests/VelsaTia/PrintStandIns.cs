@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -19,23 +18,14 @@ sealed class NetPrinterStandIn : IDisposable
 
     public NetPrinterStandIn(int port = 0)
     {
-        Port = port > 0 ? port : FreePort();
-    }
-
-    public static int FreePort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
+        Port = port > 0 ? port : TestTools.FreePort();
     }
 
     public NetPrinterStandIn Start(params string[] args)
     {
         string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "stubs", "netprinter.py");
         process = Process.Start(new ProcessStartInfo("python3", script + " " + Port + " " + outFile + " " + string.Join(" ", args)) { UseShellExecute = false });
-        PrintTest.WaitUntil(() => { try { new TcpClient("127.0.0.1", Port).Close(); return true; } catch (SocketException) { return false; } });
+        TestTools.WaitUntil(() => { try { new TcpClient("127.0.0.1", Port).Close(); return true; } catch (SocketException) { return false; } });
         return this;
     }
 
@@ -79,12 +69,6 @@ static class PrintTest
     public static void UsePrinter(string record)
     {
         TestSettings.Write("{\"localprinter\":" + record + "}");
-    }
-
-    public static void WaitUntil(Func<bool> condition, int seconds = 20)
-    {
-        for (int i = 0; i < seconds * 20 && !condition(); i++)
-            Thread.Sleep(50);
     }
 
     /// <summary>The bytes of a string as the printer gets them: chars below 256 one byte each, the rest GB18030.</summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -25,7 +24,7 @@ public class PrintingTests : IDisposable
         {
             PrintTest.UsePrinter("{\"PrinterID\":\"net\",\"PrinterType\":1,\"IPAddress\":\"127.0.0.1\",\"Port\":" + standIn.Port + "}");
             Assert.True(Printer.PrintContents("net", new[] { PrintTest.Receipt }));
-            PrintTest.WaitUntil(() => PrintTest.Count(standIn.Received, PrintTest.Cmd.CmdQianXiang()) > 0);
+            TestTools.WaitUntil(() => PrintTest.Count(standIn.Received, PrintTest.Cmd.CmdQianXiang()) > 0);
             byte[] data = standIn.Received;
             var cmd = PrintTest.Cmd;
             Assert.Equal(1, PrintTest.Count(data, cmd.CmdTextAlign(1) + cmd.CmdFontSize(3) + cmd.CmdTextBold(1) + "菜么么餐厅\n"));
@@ -46,7 +45,7 @@ public class PrintingTests : IDisposable
         {
             PrintTest.UsePrinter("{\"PrinterID\":\"label\",\"PrinterType\":6,\"IPAddress\":\"127.0.0.1\",\"Port\":" + standIn.Port + "}");
             Printer.PrintContents("label", new[] { "[labeltext]x=10&y=20&size=2&bold=1&text=宫保鸡丁\r\n[labeltiaoma]x=10&y=60&height=50&narrow=2&wide=4&text=6901234567892\r\n[label]count=2" });
-            PrintTest.WaitUntil(() => PrintTest.Count(standIn.Received, "PRINT 2\r\n") > 0);
+            TestTools.WaitUntil(() => PrintTest.Count(standIn.Received, "PRINT 2\r\n") > 0);
             Assert.Equal(PrintTest.Bytes("CLS\r\nTEXT 10,20,\"TSS24.BF2\",0,2,2,\"宫保鸡丁\"\r\nTEXT 11,20,\"TSS24.BF2\",0,2,2,\"宫保鸡丁\"\r\n"
                 + "BARCODE 10,60,\"128\",50,1,0,2,4,\"6901234567892\"\r\nPRINT 2\r\n"), standIn.Received);
         }
@@ -63,21 +62,13 @@ public class PrintingTests : IDisposable
         PrintTest.UsePrinter("{\"PrinterID\":\"pdf\",\"PrinterName\":\"PDF\",\"PrinterType\":5}");
         Printer.PrintContents("pdf", new[] { PrintTest.Receipt + "\r\n[text]align=2&text=第二页" });
         string pdf = null;
-        PrintTest.WaitUntil(() => (pdf = Directory.GetFiles(folder, "*.pdf").Except(before).FirstOrDefault()) != null, 60);
+        TestTools.WaitUntil(() => (pdf = Directory.GetFiles(folder, "*.pdf").Except(before).FirstOrDefault()) != null, 60);
         Assert.NotNull(pdf);
         string text = null;
-        PrintTest.WaitUntil(() => (text = Run("pdftotext", "\"" + pdf + "\" -")).Contains("第二页"));
+        TestTools.WaitUntil(() => (text = TestTools.Run("pdftotext", "\"" + pdf + "\" -")).Contains("第二页"));
         Assert.Matches(new Regex("菜么么餐厅.*宫保鸡丁.*20261213001", RegexOptions.Singleline), text);
-        Assert.Matches(new Regex("^Pages: +2$", RegexOptions.Multiline), Run("pdfinfo", "\"" + pdf + "\""));
+        Assert.Matches(new Regex("^Pages: +2$", RegexOptions.Multiline), TestTools.Run("pdfinfo", "\"" + pdf + "\""));
         // Two images on the first page: the QR code and the picture.
-        Assert.Equal(2, Run("pdfimages", "-list -f 1 -l 1 \"" + pdf + "\"").Split('\n').Count(l => Regex.IsMatch(l, @"^\s+1\s+\d+\s+image")));
-    }
-
-    private static string Run(string file, string args)
-    {
-        var p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true });
-        string output = p.StandardOutput.ReadToEnd();
-        p.WaitForExit();
-        return output;
+        Assert.Equal(2, TestTools.Run("pdfimages", "-list -f 1 -l 1 \"" + pdf + "\"").Split('\n').Count(l => Regex.IsMatch(l, @"^\s+1\s+\d+\s+image")));
     }
 }

@@ -136,12 +136,12 @@ namespace Com.VelsaTia
         /// <summary>
         /// times为每个模块的点数，为0时取size
         /// </summary>
-        public virtual void PrintQrcode(string content, int times, int align, int size = 5)
+        public void PrintQrcode(string content, int times, int align, int size = 5)
         {
             PrintRaster(PrinterFactory.BitmapParser.ParseQRCode(content), align, times > 0 ? times : size);
         }
 
-        public virtual void PrintPic(string fileName, int align)
+        public void PrintPic(string fileName, int align)
         {
             PrintRaster(PrinterFactory.BitmapParser.ParseImage(fileName), align, 1);
         }
@@ -205,7 +205,7 @@ namespace Com.VelsaTia
         /// <summary>
         /// 以GS v 0光栅位图打印，scale为每个像素的点数
         /// </summary>
-        protected void PrintRaster(PrintBitmap bitmap, int align, int scale)
+        protected virtual void PrintRaster(PrintBitmap bitmap, int align, int scale)
         {
             int width = bitmap.Width * scale;
             int height = bitmap.Height * scale;

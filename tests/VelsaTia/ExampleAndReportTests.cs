@@ -60,7 +60,7 @@ public class ExampleAndReportTests
         try
         {
             File.WriteAllText("fastReportPrint.config", "<config><结账单><property key=\"copies\" value=\"2\"/><property key=\"preview\" value=\"False\"/></结账单><空单/></config>");
-            ReadSettings(dir);
+            ReadSettings();
         }
         finally
         {
@@ -70,7 +70,7 @@ public class ExampleAndReportTests
     }
 
     // Kept apart so that FastReportSettingUtil's path is taken after the working folder is set.
-    private static void ReadSettings(string dir)
+    private static void ReadSettings()
     {
         var table = FastReportSettingUtil.GetReportSetting("结账单");
         Assert.Equal("2", table.Rows[0]["copies"]);

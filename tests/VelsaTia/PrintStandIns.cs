@@ -12,14 +12,9 @@ using Com.VelsaTia;
 /// <summary>Runs stubs/netprinter.py on a free port and reads what it received; stopped by its PID.</summary>
 sealed class NetPrinterStandIn : IDisposable
 {
-    public readonly int Port;
+    public readonly int Port = TestTools.FreePort();
     private readonly string outFile = Path.GetTempFileName();
     private Process process;
-
-    public NetPrinterStandIn(int port = 0)
-    {
-        Port = port > 0 ? port : TestTools.FreePort();
-    }
 
     public NetPrinterStandIn Start(params string[] args)
     {

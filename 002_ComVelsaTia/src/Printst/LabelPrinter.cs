@@ -25,9 +25,8 @@ namespace Com.VelsaTia.Printst
         {
             string name = string.IsNullOrEmpty(font) ? "TSS24.BF2" : font;
             int size = fontSize > 0 ? fontSize : 1;
-            Send(string.Format("TEXT {0},{1},\"{2}\",0,{3},{3},\"{4}\"\r\n", x, y, name, size, text));
-            if (isBold)
-                Send(string.Format("TEXT {0},{1},\"{2}\",0,{3},{3},\"{4}\"\r\n", x + 1, y, name, size, text));
+            for (int dx = 0; dx <= (isBold ? 1 : 0); dx++)
+                Send(string.Format("TEXT {0},{1},\"{2}\",0,{3},{3},\"{4}\"\r\n", x + dx, y, name, size, text));
         }
 
         public override void PrintLabelTiaoMa(int x, int y, int height, int narrow, int wide, string code)

@@ -104,17 +104,10 @@ namespace Com.VelsaTia.Printst
             PrintEnter();
         }
 
-        public override void PrintQrcode(string content, int times, int align, int size = 5)
-        {
-            AddPicture(PrinterFactory.BitmapParser.ParseQRCode(content), align, times > 0 ? times : size);
-        }
-
-        public override void PrintPic(string fileName, int align)
-        {
-            AddPicture(PrinterFactory.BitmapParser.ParseImage(fileName), align, 1);
-        }
-
-        private void AddPicture(PrintBitmap bitmap, int align, int scale)
+        /// <summary>
+        /// 二维码和图片作为一张图记在当前页
+        /// </summary>
+        protected override void PrintRaster(PrintBitmap bitmap, int align, int scale)
         {
             if (line.Count > 0) PrintEnter();
             Bitmap image = new Bitmap(bitmap.Width * scale, bitmap.Height * scale);

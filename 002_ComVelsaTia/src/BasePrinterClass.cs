@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Specialized;
+using System.Linq;
 using System.Text;
 
 namespace Com.VelsaTia
@@ -19,7 +20,21 @@ namespace Com.VelsaTia
 
         public string ShowPrinterName { get; set; }
 
-        public PrintState PrintState { get; set; }
+        private PrintState printState;
+
+        /// <summary>
+        /// 状态改变时触发Printer.PrintStatusChanged
+        /// </summary>
+        public PrintState PrintState
+        {
+            get { return printState; }
+            set
+            {
+                if (printState == value) return;
+                printState = value;
+                Printer.OnPrintStatusChanged();
+            }
+        }
 
         /// <summary>
         /// 检测状态，决定使用的打印机控制器
@@ -63,11 +78,11 @@ namespace Com.VelsaTia
         public abstract int ReadStatus(out byte[] buffer);
 
         /// <summary>
-        /// 发送命令或文字，返回发送的字节数：小于256的字符为一个字节，其余按GB18030编码
+        /// 发送命令和文字，返回发送的字节数：命令中小于256的字符为一个字节，其余按GB18030编码；文字整体按GB18030编码
         /// </summary>
-        public int Send(string data)
+        public int Send(string data, string text = "")
         {
-            byte[] bytes = ToBytes(data);
+            byte[] bytes = ToBytes(data).Concat(Encoding.GetEncoding("GB18030").GetBytes(text)).ToArray();
             Write(bytes);
             return bytes.Length;
         }
@@ -100,7 +115,7 @@ namespace Com.VelsaTia
         public virtual void PrintText(string pszString, int nFontAlign, int nFontSize, int nFontStyle, int ifzhenda)
         {
             string size = ifzhenda == 1 ? cmd.CmdFontSizeBTPM280(nFontSize) + cmd.CmdFontSizeBTPM2801(nFontSize) : cmd.CmdFontSize(nFontSize);
-            Send(cmd.CmdTextAlign(nFontAlign) + size + cmd.CmdTextBold(nFontStyle) + pszString);
+            Send(cmd.CmdTextAlign(nFontAlign) + size + cmd.CmdTextBold(nFontStyle), pszString);
         }
 
         public virtual void PrintEnter()

@@ -252,7 +252,7 @@ namespace Com.VelsaTia
         // 设置条形码宽度
         public string CmdTiaoMaWidth(int num)
         {
-            return "" + (char)0x1d + 'w' + (char)2;
+            return "" + (char)0x1d + 'w' + (char)num;
         }
 
         //设置HRI字符打印的位置 num 0  1  2 3

@@ -16,6 +16,8 @@ public class TextTests
         Assert.Equal("共10元", StringTool.ConvertNumToChinese("共10元"));
         Assert.Equal("二十五", StringTool.NumberToChinese(25));
         Assert.Equal("一千二百三十四", StringTool.NumberToChinese(1234));
+        Assert.Equal("壹仟贰佰叁拾肆元伍角", StringTool.ConvertToMoney(1234.5m));
+        Assert.Equal("壹仟零伍元伍角", StringTool.ConvertToMoney(1005.5m));
         Assert.True(StringTool.IsInt("007"));
         Assert.False(StringTool.IsInt("0"));
         Assert.False(StringTool.IsInt("-1"));

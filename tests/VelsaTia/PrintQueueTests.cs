@@ -58,21 +58,30 @@ public class PrintQueueTests : IDisposable
     [Fact]
     public void JobForAnOfflinePrinterIsRetriedUntilItIsBack()
     {
-        var seen = new System.Collections.Generic.List<string>();
-        Printer.PrintEventHanler handler = (sender, e) => seen.Add(e.Status);
+        var seen = new System.Collections.Concurrent.ConcurrentQueue<string>();
+        Printer.PrintEventHanler handler = (sender, e) => seen.Enqueue(e.Status);
         Printer.PrintStatusChanged += handler;
-        Printer.PrintContents(id, new[] { "离线单" });
-        TestTools.WaitUntil(() => Printer.GetPrintersStatus().Contains("打印异常"), 10);
-        Assert.True(Printer.IsPrinting);
-        Assert.Contains("{\"PrinterID\":\"" + id + "\",\"IsNormal\":false,\"State\":\"打印异常\"}", Printer.GetPrintersStatus());
-        Printer.OnPrintStatusChanged();
-        Assert.Equal(new[] { Printer.GetPrintersStatus() }, seen);
-        Printer.PrintStatusChanged -= handler;
+        try
+        {
+            Printer.PrintContents(id, new[] { "离线单" });
+            TestTools.WaitUntil(() => Printer.GetPrintersStatus().Contains("打印异常"), 10);
+            Assert.True(Printer.IsPrinting);
+            Assert.Contains("{\"PrinterID\":\"" + id + "\",\"IsNormal\":false,\"State\":\"打印异常\"}", Printer.GetPrintersStatus());
+            // The retries set 打印异常 again, which raises nothing more.
+            Thread.Sleep(500);
 
-        standIn.Start();
-        TestTools.WaitUntil(() => !Printer.IsPrinting);
-        Assert.Equal(1, PrintTest.Count(standIn.Received, "离线单"));
-        Assert.Contains("{\"PrinterID\":\"" + id + "\",\"IsNormal\":true,\"State\":\"打印正常\"}", Printer.GetPrintersStatus());
+            standIn.Start();
+            TestTools.WaitUntil(() => !Printer.IsPrinting);
+            Assert.Equal(1, PrintTest.Count(standIn.Received, "离线单"));
+            Assert.Contains("{\"PrinterID\":\"" + id + "\",\"IsNormal\":true,\"State\":\"打印正常\"}", Printer.GetPrintersStatus());
+            Assert.Collection(seen,
+                status => Assert.Contains("{\"PrinterID\":\"" + id + "\",\"IsNormal\":false,\"State\":\"打印异常\"}", status),
+                status => Assert.Contains("{\"PrinterID\":\"" + id + "\",\"IsNormal\":true,\"State\":\"打印正常\"}", status));
+        }
+        finally
+        {
+            Printer.PrintStatusChanged -= handler;
+        }
     }
 
     [Fact]

@@ -42,7 +42,8 @@ static class PrintTest
     public static readonly string Receipt = string.Join("\r\n", new[] {
         "[text]align=1&size=3&bold=1&text=菜么么餐厅",
         "宫保鸡丁 x1  32.00",
-        "[tiaoma]code=39&text=20261213001",
+        "单价¥32.00 数量×2 温度30°",
+        "[tiaoma]code=39&width=3&text=20261213001",
         "[qr]align=1&times=4&text=order:20261213001",
         "[pic]align=1&name=test.png",
         "[beep]count=2&leap=1&type=0",
@@ -84,7 +85,11 @@ static class PrintTest
 
     public static int Count(byte[] data, string text)
     {
-        byte[] pattern = Bytes(text);
+        return Count(data, Bytes(text));
+    }
+
+    public static int Count(byte[] data, byte[] pattern)
+    {
         int count = 0;
         for (int i = 0; i + pattern.Length <= data.Length; i++)
             if (data.Skip(i).Take(pattern.Length).SequenceEqual(pattern)) count++;

@@ -29,7 +29,10 @@ public class PrintingTests : IDisposable
             var cmd = PrintTest.Cmd;
             Assert.Equal(1, PrintTest.Count(data, cmd.CmdTextAlign(1) + cmd.CmdFontSize(3) + cmd.CmdTextBold(1) + "菜么么餐厅\n"));
             Assert.Equal(1, PrintTest.Count(data, cmd.CmdTextAlign(0) + cmd.CmdFontSize(0) + cmd.CmdTextBold(0) + "宫保鸡丁 x1  32.00\n"));
-            Assert.Equal(1, PrintTest.Count(data, cmd.CmdTiaoMaPrint("20261213001")));
+            // ¥ × ° as GB18030 (81 30 84 36, A1 C1, A1 E3), not as single bytes.
+            byte[] latin = PrintTest.Bytes(cmd.CmdTextBold(0)).Concat(PrintTest.Gb.GetBytes("单价¥32.00 数量×2 温度30°\n")).ToArray();
+            Assert.Equal(1, PrintTest.Count(data, latin));
+            Assert.Equal(1, PrintTest.Count(data, "\x1dw\x03" + cmd.CmdTiaoMaWeiZi(2) + cmd.CmdTiaoMaPrint("20261213001")));
             // The QR code and the 16x8 picture as GS v 0 raster images.
             Assert.Equal(2, PrintTest.Count(data, cmd.CmdTextAlign(1) + "\x1dv0\0"));
             Assert.Equal(1, PrintTest.Count(data, cmd.CmdTextAlign(1) + "\x1dv0\0\x02\0\x08\0" + new string('\xff', 16)));

@@ -231,7 +231,7 @@ namespace Com.FenvoTo
             string fmt = x.ToString(@"#L#E#D#C#K#E#D#C#J#E#D#C#I#E#D#C#H#E#D#C#G#E#D#C#F#E#D#C#.0B0A");
             string pattern = @"((?<=-|^)[^1-9]*)|((?'z'0)[0A-E]*((?=[1-9])|(?'-z'(?=[F-L\.]|$))))|((?'b'[F-L])(?'z'0)[0A-L]*((?=[1-9])|(?'-z'(?=[\　.]|$))))";
             string r = Regex.Replace(fmt, pattern, "${b}${z}");
-            return Regex.Replace(r, @".", m => "负元空01二3456789空空空空空空空分角拾佰仟萬億兆京垓秭穰"[m.Value[0] - '-'].ToString());
+            return Regex.Replace(r, @".", m => "负元空零壹贰叁肆伍陆柒捌玖空空空空空空空分角拾佰仟萬億兆京垓秭穰"[m.Value[0] - '-'].ToString());
 
         }
 

@@ -26,7 +26,7 @@ namespace Com.VelsaTia.Printst
             string name = string.IsNullOrEmpty(font) ? "TSS24.BF2" : font;
             int size = fontSize > 0 ? fontSize : 1;
             for (int dx = 0; dx <= (isBold ? 1 : 0); dx++)
-                Send(string.Format("TEXT {0},{1},\"{2}\",0,{3},{3},\"{4}\"\r\n", x + dx, y, name, size, text));
+                Send("", string.Format("TEXT {0},{1},\"{2}\",0,{3},{3},\"{4}\"\r\n", x + dx, y, name, size, text));
         }
 
         public override void PrintLabelTiaoMa(int x, int y, int height, int narrow, int wide, string code)

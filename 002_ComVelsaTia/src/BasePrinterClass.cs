@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Specialized;
-using System.Linq;
 using System.Text;
 
 namespace Com.VelsaTia
@@ -82,14 +81,15 @@ namespace Com.VelsaTia
         /// </summary>
         public int Send(string data, string text = "")
         {
-            byte[] bytes = ToBytes(data).Concat(Encoding.GetEncoding("GB18030").GetBytes(text)).ToArray();
+            byte[] bytes = ToBytes(data, text);
             Write(bytes);
             return bytes.Length;
         }
 
-        private static byte[] ToBytes(string data)
+        private static readonly Encoding gb18030 = Encoding.GetEncoding("GB18030");
+
+        private static byte[] ToBytes(string data, string text)
         {
-            Encoding gb18030 = Encoding.GetEncoding("GB18030");
             var bytes = new System.Collections.Generic.List<byte>();
             int start = 0;
             while (start < data.Length)
@@ -104,6 +104,7 @@ namespace Com.VelsaTia
                 bytes.AddRange(gb18030.GetBytes(data.Substring(start, end - start)));
                 start = end;
             }
+            bytes.AddRange(gb18030.GetBytes(text));
             return bytes.ToArray();
         }
 

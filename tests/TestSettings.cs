@@ -41,6 +41,16 @@ static class TestTools
             System.Threading.Thread.Sleep(50);
     }
 
+    /// <summary>
+    /// Reads a log file as a log viewer would: File.ReadAllText shares it for reading only, and a
+    /// log write at that moment fails and is lost.
+    /// </summary>
+    public static string ReadShared(string path)
+    {
+        using (var reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            return reader.ReadToEnd();
+    }
+
     /// <summary>Runs a program to its end and gives what it printed.</summary>
     public static string Run(string file, string args)
     {

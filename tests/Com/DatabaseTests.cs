@@ -92,6 +92,9 @@ public class DatabaseTests
             sql = "SELECT ifnull(a, 0), count(), substr(b, 1, 2), LENGTH(c) FROM t with(nolock)";
             Db.ChangeSql(ref sql);
             Assert.Equal("SELECT ISNULL(a, 0), Count(*), SUBSTRING(b, 1, 2), LEN(c) FROM t with(nolock)", sql);
+            sql = "SELECT SUBSTRING(b, 1, 2), substring(c, 1, 1) FROM t";
+            Db.ChangeSql(ref sql);
+            Assert.Equal("SELECT SUBSTRING(b, 1, 2), substring(c, 1, 1) FROM t", sql);
         }
         finally
         {
@@ -108,7 +111,7 @@ public class DatabaseTests
         table.Columns.Add("At", typeof(System.DateTime));
         table.Columns.Add("Qty", typeof(int));
         table.Rows.Add("a\"<b>", true, new System.DateTime(2026, 1, 2, 3, 4, 5), null);
-        Assert.Equal("[{\"Name\":\"a\"<b>\",\"On\":1,\"At\":\"2026-01-02T03:04:05\",\"Qty\":null}]", SqlLiteHelper.DateTableToJson(table));
+        Assert.Equal("[{\"Name\":\"a\\\"<b>\",\"On\":1,\"At\":\"2026-01-02T03:04:05\",\"Qty\":null}]", SqlLiteHelper.DateTableToJson(table));
         Assert.Equal("[{\"Name\":\"ab\",\"On\":1,\"At\":\"2026-01-02T03:04:05\",\"Qty\":null}]", SqlLiteHelper.DateTableToJson(table, true));
         Assert.Equal("[]", SqlLiteHelper.DateTableToJson(new DataTable()));
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using Com.Dalvedex.Data;
 using Com.FenvoTo;
 using Xunit;
@@ -30,6 +31,7 @@ public class EntityTests
         Assert.False(read.IsEnable);
         Assert.Null(EntityTool.GetEntity<SysGroupUser>("UID = 'none'"));
         Assert.Equal("u2", EntityTool.GetEntity<SysGroupUser>("IsEnable = 1").UID);
+        Assert.Equal("u2", EntityTool.GetEntity<SysGroupUser>("StoreID = 7", "UID DESC").UID);
         Assert.Equal(new[] { "u2", "u1" }, EntityTool.GetEntityList<SysGroupUser>("StoreID = 7", "UID, TrueName", "UID DESC").ConvertAll(u => u.UID));
 
         var conn = DataManager.Instance.GetConnection();
@@ -38,6 +40,7 @@ public class EntityTests
             var cmd = conn.CreateCommand();
             Assert.Equal("王五", EntityTool.GetEntity<SysGroupUser>(cmd, "UID = 'u2'").TrueName);
             Assert.Equal(2, EntityTool.GetEntityList<SysGroupUser>(cmd, "StoreID = 7").Count);
+            Assert.Equal(2, EntityTool.GetEntityList<SysGroupUser>(cmd, "").Count);
         }
         finally
         {
@@ -76,8 +79,34 @@ public class EntityTests
         Assert.Null(fromDic.TrueName);
         Assert.Equal(9, EntityTool.ToEntity<SysGroupUser>(dic).StoreID);
         Assert.Equal("甲", EntityTool.ToDictionary(users[0])["TrueName"]);
+        Assert.Equal("甲", EntityTool.FromEntity(users[0])["TrueName"]);
         Assert.Equal("甲", EntityTool.ToDictionaryList(users)[0]["TrueName"]);
         Assert.Equal(5, users[0].ToDictionary().Count);
         Assert.Null(EntityTool.ToEntity<SysGroupUser>((Dictionary<string, object>)null));
+    }
+
+    [Fact]
+    public void NullablePropertiesAreFilledFromTablesAndTheDatabase()
+    {
+        var table = new DataTable();
+        table.Columns.Add("UID", typeof(string));
+        table.Columns.Add("Seats", typeof(long));
+        table.Rows.Add("t1", 4L);
+        table.Rows.Add("t2", null);
+        var tables = EntityTool.ToEntityList<DiningTable>(table);
+        Assert.Equal(new int?[] { 4, null }, tables.ConvertAll(t => t.Seats).ToArray());
+        Assert.Equal(typeof(int), tables.ToDataTable().Columns["Seats"].DataType);
+
+        DataManager.Instance.ExecuteNonQuery("CREATE TABLE IF NOT EXISTS DiningTable (UID TEXT, Seats INTEGER)");
+        DataManager.Instance.ExecuteNonQuery("DELETE FROM DiningTable");
+        DataManager.Instance.ExecuteNonQuery("INSERT INTO DiningTable VALUES ('t1', 4)");
+        Assert.Equal(4, DataManager.Instance.ExecuteQuery<DiningTable>("SELECT UID, Seats FROM DiningTable", null)[0].Seats);
+        Assert.Equal(4, ((DiningTable)DataManager.Instance.ExecuteQuery("SELECT UID, Seats FROM DiningTable", null, typeof(DiningTable))[0]).Seats);
+    }
+
+    public class DiningTable
+    {
+        public string UID { get; set; }
+        public int? Seats { get; set; }
     }
 }

@@ -45,6 +45,8 @@ public class FileTests : IDisposable
         Assert.Equal("", CommonTool.GetLocalVersion());
         Assert.True(CommonTool.WriteFile("version.ini", "2.0.1"));
         Assert.Equal("2.0.1" + Environment.NewLine, CommonTool.GetLocalVersion());
+        Assert.True(CommonTool.WriteFile("version.ini", "2.1"));
+        Assert.Equal("2.1" + Environment.NewLine, CommonTool.GetLocalVersion());
         Assert.True(CommonTool.WriteFile("sub" + Path.DirectorySeparatorChar + "a.txt", "one"));
         Assert.True(CommonTool.WriteFile("sub" + Path.DirectorySeparatorChar + "a.txt", "two", true));
         Assert.Equal("one" + Environment.NewLine + "two" + Environment.NewLine, File.ReadAllText(dir + "sub/a.txt"));

@@ -32,9 +32,9 @@ public class LogTests
         Log.WriteLog(E_LOG_SOURCE.PC, "skipped " + marker);
         UserManager.CurrentUser = new SysGroupUser { UID = "u1", StoreID = 3 };
         Log.WriteLog(E_LOG_SOURCE.Android接口, "结账 " + marker);
-        for (int i = 0; i < 200 && !(File.Exists(file) && File.ReadAllText(file).Contains(marker)); i++)
+        for (int i = 0; i < 200 && !(File.Exists(file) && TestTools.ReadShared(file).Contains(marker)); i++)
             Thread.Sleep(100);
-        string text = File.ReadAllText(file);
+        string text = TestTools.ReadShared(file);
         Assert.Contains("结账 " + marker + "\r\n", text);
         Assert.DoesNotContain("skipped " + marker, text);
         UserManager.CurrentUser = null;

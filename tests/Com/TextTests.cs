@@ -10,12 +10,18 @@ public class TextTests
     {
         Assert.Equal("B5E3B2CB41", StringTool.ToHex16String("点菜A"));
         Assert.Equal("点菜A", StringTool.Hex16ToString("B5E3B2CB41"));
-        Assert.Equal("AB", StringTool.Hex16ToString("414"));
+        Assert.Equal("0AB5E3", StringTool.ToHex16String("\n点"));
+        Assert.Equal("\n点", StringTool.Hex16ToString(StringTool.ToHex16String("\n点")));
+        Assert.Equal("A\u0004", StringTool.Hex16ToString("414"));
         Assert.Throws<ArgumentException>(() => StringTool.Hex16ToString("ZZ"));
         Assert.Equal("三号桌一点五", StringTool.ConvertNumToChinese("3号桌1.5"));
         Assert.Equal("共10元", StringTool.ConvertNumToChinese("共10元"));
+        Assert.Equal("一号桌一十一位", StringTool.ConvertNumToChinese("1号桌11位"));
         Assert.Equal("二十五", StringTool.NumberToChinese(25));
         Assert.Equal("一千二百三十四", StringTool.NumberToChinese(1234));
+        Assert.Equal("一百零五", StringTool.NumberToChinese(105));
+        Assert.Equal("一十", StringTool.NumberToChinese(10));
+        Assert.Equal("一千", StringTool.NumberToChinese(1000));
         Assert.Equal("壹仟贰佰叁拾肆元伍角", StringTool.ConvertToMoney(1234.5m));
         Assert.Equal("壹仟零伍元伍角", StringTool.ConvertToMoney(1005.5m));
         Assert.True(StringTool.IsInt("007"));
@@ -49,7 +55,9 @@ public class TextTests
     [Fact]
     public void CommonToolConvertsValues()
     {
-        Assert.Equal("B5E3A", CommonTool.To16("点\n"));
+        Assert.Equal("B5E30A", CommonTool.To16("点\n"));
+        Assert.Equal("点\n", CommonTool.To32(CommonTool.To16("点\n")));
+        Assert.Equal("A\u0004", CommonTool.To32("414"));
         Assert.Equal("点菜", CommonTool.To32("B5E3B2CB"));
         Assert.Equal(2.35m, CommonTool.HandleNum(2.345m, 2, 1));
         Assert.Equal(2.34m, CommonTool.HandleNum(2.345m, 2, 2));

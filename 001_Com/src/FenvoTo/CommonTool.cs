@@ -135,9 +135,8 @@ namespace Com.FenvoTo
                 var baseFolder = System.IO.Directory.GetCurrentDirectory();
                 FileInfo fi = new FileInfo(baseFolder + System.IO.Path.DirectorySeparatorChar + fileName);
                 if (!Directory.Exists(fi.DirectoryName)) Directory.CreateDirectory(fi.DirectoryName);
-                // OpenOrCreate keeps existing content; without isAppend the text is written over
-                // the start of the file.
-                using (FileStream fs = new FileStream(fi.FullName, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
+                // Without isAppend the file is emptied first; with it the text goes at its end.
+                using (FileStream fs = new FileStream(fi.FullName, isAppend ? FileMode.OpenOrCreate : FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite))
                 {
                     StreamWriter writer = new StreamWriter(fs);
                     if (isAppend)
@@ -212,8 +211,7 @@ namespace Com.FenvoTo
 
         #region --加解密相关--
         /// <summary>
-        /// Hex digits of the GB2312 bytes of s. {0:X} does not pad, so a byte below 0x10 gives one
-        /// digit (0x0A becomes "A").
+        /// Hex digits of the GB2312 bytes of s, two a byte (0x0A becomes "0A").
         /// </summary>
         public static string To16(string s)
         {
@@ -222,7 +220,7 @@ namespace Com.FenvoTo
             string outStr = "";
             for (int i = 0; i < jj.Length; ++i)
             {
-                outStr += string.Format("{0:X}", jj[i]);
+                outStr += string.Format("{0:X2}", jj[i]);
             }
             return outStr;
         }
@@ -238,7 +236,7 @@ namespace Com.FenvoTo
 
             if (hex.Length % 2 != 0)
             {
-                hex += "20";//空格
+                hex += " ";//空格
             }
 
             // 需要将 hex 转换成 byte 数组。     

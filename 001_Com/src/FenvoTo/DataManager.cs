@@ -5,6 +5,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 
 namespace Com.FenvoTo
 {
@@ -64,8 +65,8 @@ namespace Com.FenvoTo
                 }
                 if(strSql.IndexOf("substr")>-1 || strSql.IndexOf("SUBSTR") > -1)
                 {
-                    strSql = strSql.Replace("substr","SUBSTR");
-                    strSql = strSql.Replace("SUBSTR", "SUBSTRING");
+                    strSql = Regex.Replace(strSql, @"\bsubstr\b", "SUBSTR", RegexOptions.IgnoreCase);
+                    strSql = Regex.Replace(strSql, @"\bSUBSTR\b", "SUBSTRING");
                 }
                 if(strSql.IndexOf("length(") > -1 || strSql.IndexOf("LENGTH(") > -1)
                 {
@@ -109,10 +110,14 @@ namespace Com.FenvoTo
                         if (!object.Equals(connection, null) && connection.State == ConnectionState.Open)
                             return connection;
                         else
+                        {
+                            if (!object.Equals(connection, null)) connection.Dispose();
                             return GetConnection();
+                        }
                     }
                     else
                     {
+                        if (!object.Equals(connection, null)) connection.Dispose();
                         return GetConnection();
                     }
                 }
@@ -151,7 +156,8 @@ namespace Com.FenvoTo
                 lock (DbConnections)
                 {
                     IDbConnection connection;
-                    DbConnections.TryDequeue(out connection);
+                    if (DbConnections.TryDequeue(out connection) && !object.Equals(connection, null))
+                        connection.Dispose();
                 }
             }
         }
@@ -423,7 +429,7 @@ namespace Com.FenvoTo
                 }
                 catch (Exception ex)
                 {
-                    tran.Rollback();
+                    RollbackTrans(tran);
                     Log.WriteLog("DataManager executeBatch(dynamic strSqls):" + ex.ToString());
                     return false;
                 }
@@ -499,7 +505,7 @@ namespace Com.FenvoTo
                 }
                 catch (Exception ex)
                 {
-                    tran.Rollback();
+                    RollbackTrans(tran);
                     Log.WriteLog("DataManager executeBatch(dynamic strSqls):" + ex.ToString());
                     return 0;
                 }
@@ -863,11 +869,12 @@ namespace Com.FenvoTo
                 beginTime = DateTime.Now;
                 IDbConnection conn = null;
                 IDbTransaction tran = null;
+                IDbCommand cmd = null;
                 try
                 {
                     conn = GetConnection();
                     tran = conn.BeginTransaction();
-                    IDbCommand cmd = conn.CreateCommand();
+                    cmd = conn.CreateCommand();
                     cmd.Transaction = tran;
                     for (int i = 0; i < jsonDatas.Length; i++)
                     {
@@ -896,12 +903,14 @@ namespace Com.FenvoTo
                 }
                 catch (Exception ex)
                 {
-                    tran.Rollback();
+                    RollbackTrans(tran);
                     Log.WriteLog("DataManager insertEntities(dynamic JsonData):JsonData:" + jsonDatas + "\r\n" + ex.ToString());
                     return false;
                 }
                 finally
                 {
+                    if (!object.Equals(null, cmd))
+                        cmd.Dispose();
                     CloseConnection(conn);
                 }
             }
@@ -943,7 +952,7 @@ namespace Com.FenvoTo
                 }
                 catch (Exception ex)
                 {
-                    tran.Rollback();
+                    RollbackTrans(tran);
                     Log.WriteLog("DataManager insert(string tableName1, dynamic JsonData1, string tableName2, dynamic JsonData2):tableName1:" + tableName1 + " JsonData1:" + JsonData1 + " tableName2:" + tableName2 + " JsonData2:" + JsonData2 + "\r\n" + ex.ToString());
                     return false;
                 }
@@ -1245,7 +1254,9 @@ namespace Com.FenvoTo
         {
             if (!UsingSqlServer)
                 return;
-            string databaseName = GetConnection().Database;
+            IDbConnection conn = GetConnection();
+            string databaseName = conn.Database;
+            CloseConnection(conn);
 
             string logName = databaseName + "_log";
             int i = 0;            

@@ -12,8 +12,8 @@ namespace Com.FenvoTo
     /// </summary>
     public sealed class DESEncryptManager
     {
-        //密钥
-        private const string sKey = "YOUR_DES_KEY";
+        //密钥,未指定时取设置 deskey
+        private static string sKey { get { return Settings.GetLocalSettings("deskey", ""); } }
         /// <summary>
         /// 字符串加密
         /// </summary>
@@ -25,6 +25,8 @@ namespace Com.FenvoTo
             if (string.IsNullOrEmpty(source))
                 return new byte[] { };
             key = string.IsNullOrEmpty(key) ? sKey : key;
+            if (string.IsNullOrEmpty(key))
+                throw new ArgumentException("未指定密钥,也未设置 deskey", "key");
             byte[] bytesourcekey = System.Text.Encoding.UTF8.GetBytes(source);
             DESCryptoServiceProvider descryptoserviceprovider = new DESCryptoServiceProvider();
             descryptoserviceprovider.Key = System.Text.Encoding.ASCII.GetBytes(
@@ -53,6 +55,8 @@ namespace Com.FenvoTo
             if (object.Equals(inputByteArray, null) || inputByteArray.Length == 0)
                 return string.Empty;
             key = string.IsNullOrEmpty(key) ? sKey : key;
+            if (string.IsNullOrEmpty(key))
+                throw new ArgumentException("未指定密钥,也未设置 deskey", "key");
 
             DESCryptoServiceProvider descryptoserviceprovider = new DESCryptoServiceProvider();
             descryptoserviceprovider.Key = System.Text.Encoding.ASCII.GetBytes(

@@ -115,9 +115,9 @@ namespace Com.FenvoTo
             string decode = "";
             if (string.IsNullOrEmpty(code))
                 return decode;
-            byte[] bytes = Convert.FromBase64String(code);
             try
             {
+                byte[] bytes = Convert.FromBase64String(code);
                 decode = Encoding.GetEncoding("GB18030").GetString(bytes);
             }
             catch

@@ -23,11 +23,11 @@ namespace Com.FenvoTo
         {
             Dictionary<string, object> dic = new Dictionary<string, object>();
 
-            FieldInfo[] finfo = entity.GetType().GetFields();
+            PropertyInfo[] finfo = entity.GetType().GetProperties();
 
-            foreach (FieldInfo info in finfo)
+            foreach (PropertyInfo info in finfo)
             {
-                dic.Add(info.Name, info.GetValue(entity));
+                dic.Add(info.Name, info.GetValue(entity, null));
             }
             return dic;
         }
@@ -65,7 +65,7 @@ namespace Com.FenvoTo
                     else
                     {
                         if (!object.Equals(pInfo.PropertyType, dic[key].GetType()))
-                            pInfo.SetValue(ety, Convert.ChangeType(dic[key], pInfo.PropertyType), null);
+                            pInfo.SetValue(ety, Convert.ChangeType(dic[key], Nullable.GetUnderlyingType(pInfo.PropertyType) ?? pInfo.PropertyType), null);
                         else pInfo.SetValue(ety, dic[key], null);
                     }
                 }
@@ -124,6 +124,7 @@ namespace Com.FenvoTo
                 }
                 catch
                 {
+                    throw;
                 }
 
             }
@@ -151,7 +152,7 @@ namespace Com.FenvoTo
                 else
                 {
                     if (!object.Equals(pInfo.PropertyType, row[i].GetType()))
-                        pInfo.SetValue(tmpObj, Convert.ChangeType(row[i], pInfo.PropertyType), null);
+                        pInfo.SetValue(tmpObj, Convert.ChangeType(row[i], Nullable.GetUnderlyingType(pInfo.PropertyType) ?? pInfo.PropertyType), null);
                     else pInfo.SetValue(tmpObj, row[i], null);
                 }
             }//end for i
@@ -227,7 +228,7 @@ namespace Com.FenvoTo
                                 pInfo.SetValue(tmpObj, null, null);
                             } else {
                                 if (!object.Equals(pInfo.PropertyType, row[i].GetType()))
-                                    pInfo.SetValue(tmpObj, Convert.ChangeType(row[i], pInfo.PropertyType), null);
+                                    pInfo.SetValue(tmpObj, Convert.ChangeType(row[i], Nullable.GetUnderlyingType(pInfo.PropertyType) ?? pInfo.PropertyType), null);
                                 else pInfo.SetValue(tmpObj, row[i], null);
                             }
                         }//end for i
@@ -253,7 +254,7 @@ namespace Com.FenvoTo
             for (int i = 0; i < properties.Length; i++)
             {
                 PropertyInfo info = properties[i];
-                table.Columns.Add(info.Name, info.PropertyType);
+                table.Columns.Add(info.Name, Nullable.GetUnderlyingType(info.PropertyType) ?? info.PropertyType);
             }
             object[] values = new object[properties.Length];
             foreach (T local in data)
@@ -342,7 +343,7 @@ namespace Com.FenvoTo
                 else
                 {
                     if (!object.Equals(pInfo.PropertyType, value.GetType()))
-                        pInfo.SetValue(tmpObj, Convert.ChangeType(value, pInfo.PropertyType), null);
+                        pInfo.SetValue(tmpObj, Convert.ChangeType(value, Nullable.GetUnderlyingType(pInfo.PropertyType) ?? pInfo.PropertyType), null);
                     else pInfo.SetValue(tmpObj, value, null);
                 }
             }
@@ -385,6 +386,7 @@ namespace Com.FenvoTo
         {
             string sql = "SELECT * FROM " + typeof(T).Name + " with(nolock) ";
             if (!string.IsNullOrWhiteSpace(condition)) sql += " WHERE " + condition;
+            if (!string.IsNullOrWhiteSpace(orderStr)) sql += " ORDER BY " + orderStr;
             DataTable dt = DataManager.Instance.ExecuteQueryReturnTable(sql, null);
             if (dt.Rows.Count > 0) return ToEntity<T>(dt.Rows[0]);
             else return default(T);
@@ -441,7 +443,11 @@ namespace Com.FenvoTo
             {
                 orderStr = " ORDER BY " + orderStr;
             }
-            string sql = "SELECT " + fields + " FROM " + typeof(T).Name + " with(nolock) WHERE " + condition + orderStr;
+            if (!string.IsNullOrWhiteSpace(condition))
+            {
+                condition = " WHERE " + condition;
+            }
+            string sql = "SELECT " + fields + " FROM " + typeof(T).Name + " with(nolock) " + condition + orderStr;
             DataTable dt = DataManager.Instance.ExecuteQuery(cmd, sql);
             return ToEntityList<T>(dt);
         }

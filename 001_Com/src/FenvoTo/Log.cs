@@ -214,8 +214,10 @@ namespace Com.FenvoTo
             finally
             {
                 // The flag is cleared even when a write throws, so the next enqueue can start a
-                // new drain.
+                // new drain; a record enqueued after the loop's last check is drained here.
                 isWriting = false;
+                if (!logQueue.IsEmpty)
+                    BeginWrite();
             }
         }
 

@@ -26,6 +26,8 @@ namespace Com.FenvoTo
 
             RSACryptoServiceProvider provider = new RSACryptoServiceProvider(1024);
             RSAParameters parameters = provider.ExportParameters(true);
+            provider.PersistKeyInCsp = false;
+            provider.Clear();
             RSAKey key = new RSAKey();
             key.PublicKey = ComponentKey(parameters.Exponent, parameters.Modulus);
             key.PrivateKey = ComponentKey(parameters.D, parameters.Modulus);
@@ -156,23 +158,25 @@ namespace Com.FenvoTo
         private static string EncryptString(string source, BigInteger d, BigInteger n)
         {
             int len = source.Length;//明文长度
-            int block = 0;// 明文长度除64 的长度
+            //每块的字节数须小于1024位的模,含多字节字符时每块取32个字符
+            int size = Encoding.Default.GetByteCount(source) == len ? 64 : 32;
+            int block = 0;// 明文长度除size 的长度
             int bit_len = 0;
-            if (len % 64 == 0)
-                block = len / 64;
+            if (len % size == 0)
+                block = len / size;
             else
-                block = len / 64 + 1;
+                block = len / size + 1;
 
             string mingwen;
             System.Text.StringBuilder ciphertext = new System.Text.StringBuilder();
             for (int i = 0; i < block; i++)
             {
-                if (len >= 64)
-                    bit_len = 64;
+                if (len >= size)
+                    bit_len = size;
                 else
                     bit_len = len;
 
-                mingwen = source.Substring(i * 64, bit_len);
+                mingwen = source.Substring(i * size, bit_len);
                 //明文转换为Bytes
                 byte[] tmp = Encoding.Default.GetBytes(mingwen);
                 //Bytes转换成BigInteger

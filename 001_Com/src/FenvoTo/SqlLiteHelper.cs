@@ -175,12 +175,12 @@ namespace Com.FenvoTo
                     }
                     else
                     {
-                        // Text is quoted as is. Only when isReplaceSpecialCh is set is it passed
-                        // through CommonTool.ReplaceSpecialCh first.
+                        // Text is quoted and escaped as a JSON string. Only when isReplaceSpecialCh
+                        // is set is it passed through CommonTool.ReplaceSpecialCh first.
                         if (!isReplaceSpecialCh)
-                            sb.Append("\"" + cols[j] + "\":\"" + tb.Rows[i][j].ToString() + "\",");
+                            sb.Append("\"" + cols[j] + "\":" + Newtonsoft.Json.JsonConvert.ToString(tb.Rows[i][j].ToString()) + ",");
                         else
-                            sb.Append("\"" + cols[j] + "\":\"" + CommonTool.ReplaceSpecialCh(tb.Rows[i][j].ToString()) + "\",");
+                            sb.Append("\"" + cols[j] + "\":" + Newtonsoft.Json.JsonConvert.ToString(CommonTool.ReplaceSpecialCh(tb.Rows[i][j].ToString())) + ",");
                     }
                 }
                 // This drops the comma after the last field of the row before the closing brace.
@@ -224,7 +224,7 @@ namespace Com.FenvoTo
                     PropertyInfo prop = type.GetProperty(colName);
 
                     if (!Object.Equals(prop, null) && !Object.Equals(dr[colName], DBNull.Value))
-                        prop.SetValue(entity, Convert.ChangeType(dr[colName], prop.PropertyType), null);
+                        prop.SetValue(entity, Convert.ChangeType(dr[colName], Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType), null);
                 }
                 listT.Add(entity);
             }
@@ -262,7 +262,7 @@ namespace Com.FenvoTo
                 {
                     PropertyInfo prop = entityType.GetProperty(colName);
                     if (!Object.Equals(prop, null) && !Object.Equals(dr[colName], DBNull.Value))
-                        prop.SetValue(obj, Convert.ChangeType(dr[colName], prop.PropertyType), null);
+                        prop.SetValue(obj, Convert.ChangeType(dr[colName], Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType), null);
                 }
                 listT.Add(obj);
             }

@@ -20,8 +20,8 @@ namespace Com.FenvoTo
             string h = "";
             for (int i = 0; i < bytes.Length; i++)
             {
-                // {0:X} does not pad. A byte below 0x10 gives one digit, so 0x0A gives "A".
-                h += string.Format("{0:X}", bytes[i]);
+                // Two digits a byte, so 0x0A gives "0A".
+                h += string.Format("{0:X2}", bytes[i]);
             }
             return h;
         }
@@ -37,9 +37,9 @@ namespace Com.FenvoTo
                 throw new ArgumentNullException("hex");
             if (hex.Length % 2 != 0)//：要把16进制的字符串转成字符串，如果16进制的字符串的长度是奇数就补"20"
             {
-                // An odd-length input gets "20" appended. "414" becomes "41420", which parses as
-                // the bytes 41 and 42; the trailing "0" is ignored by the length/2 loop.
-                hex += "20";
+                // An odd-length input gets a space (0x20) appended, so the last digit is a byte of
+                // its own: "414" gives the bytes 41 and 04.
+                hex += " ";
             }
             byte[] ba = new byte[hex.Length / 2];//新建一个只有是原字符串的长度一半的字节数组（因为一个字节包含两个16进制的数据）
             for (int i = 0; i < ba.Length; i++)//用字节数组把16进制的字符串穿起来
@@ -91,11 +91,10 @@ namespace Com.FenvoTo
         public static string DecodeBase64(string code)
         {
             string result;
-            // Decoding runs outside the try, so invalid Base64 throws FormatException. Only a
-            // failure in the text decode falls back to returning the input.
-            byte[] b = Convert.FromBase64String(code);
+            // Text that is not valid Base64 falls back to returning the input.
             try
             {
+                byte[] b = Convert.FromBase64String(code);
                 result = System.Text.Encoding.GetEncoding("GB18030").GetString(b);
             }
             catch
@@ -205,7 +204,7 @@ namespace Com.FenvoTo
                     }
 
                     //把字符段全部替换
-                    content = content.Replace(num, sb.ToString());
+                    content = Regex.Replace(content, @"(?<![\d.])" + Regex.Escape(num) + @"(?![\d.])", sb.ToString());
                 }
             }
             return content;
@@ -244,6 +243,13 @@ namespace Com.FenvoTo
         {
             string @return;
             string numberstr = number.ToString();
+            // 六位以上按万、亿分段: 100000 为 一十万, 100005 为 一十万零五.
+            if (numberstr.Length > 5)
+            {
+                int unit = numberstr.Length > 8 ? 100000000 : 10000;
+                int low = number % unit;
+                return NumberToChinese(number / unit) + (unit == 10000 ? "万" : "亿") + (low == 0 ? "" : (low < unit / 10 ? "零" : "") + NumberToChinese(low));
+            }
             string _first = numberstr.Substring(0, 1);
             switch (_first)
             {
@@ -282,7 +288,8 @@ namespace Com.FenvoTo
                     break;
             }
             // The leading digit and its unit are emitted, then the rest is handled recursively.
-            // For 25, this gives 二 + 十 + NumberToChinese(5) = 二十五.
+            // For 25, this gives 二 + 十 + NumberToChinese(5) = 二十五; a zero rest adds nothing
+            // (10 gives 一十), and inner zeros add one 零 (105 gives 一百零五).
             if (numberstr.Length > 1)
             {
                 switch (numberstr.Length)
@@ -297,12 +304,13 @@ namespace Com.FenvoTo
                         @return += "千"; break;
                     case 5:
                         @return += "万"; break;
-                    // Lengths of 8 or more add no unit.
                     default:
                         @return += ""; break;
 
                 }
-                @return += NumberToChinese((int.Parse(numberstr.Substring(1, numberstr.Length - 1))));
+                int rest = int.Parse(numberstr.Substring(1, numberstr.Length - 1));
+                if (rest != 0)
+                    @return += (numberstr[1] == '0' ? "零" : "") + NumberToChinese(rest);
             }
             return @return;
         }

@@ -71,23 +71,24 @@ namespace Com.FenvoTo.ZipLib
                         if ((File.Exists(pathToDecompressTo + directoryName + fileName) & overWrite)
                           || (File.Exists(pathToDecompressTo + directoryName + fileName) == false))
                         {
-                            FileStream streamWriter = File.Create(pathToDecompressTo + directoryName + fileName);
-                            int size = 2048;
-                            byte[] data = new byte[2048];
-                            while (true)
+                            using (FileStream streamWriter = File.Create(pathToDecompressTo + directoryName + fileName))
                             {
-                                // Read returns 0 at the end of the current entry's data.
-                                size = s.Read(data, 0, data.Length);
-                                if (size > 0) { streamWriter.Write(data, 0, size); }
-                                else { break; }
+                                int size = 2048;
+                                byte[] data = new byte[2048];
+                                while (true)
+                                {
+                                    // Read returns 0 at the end of the current entry's data.
+                                    size = s.Read(data, 0, data.Length);
+                                    if (size > 0) { streamWriter.Write(data, 0, size); }
+                                    else { break; }
+                                }
                             }
-                            streamWriter.Close();
                         }
                     }
                     catch (ZipException z)
                     {
 
-                        FileStream logfile = new FileStream(System.AppDomain.CurrentDomain.BaseDirectory  + "log.txt", FileMode.OpenOrCreate, FileAccess.Write);
+                        FileStream logfile = new FileStream(System.AppDomain.CurrentDomain.BaseDirectory  + "log.txt", FileMode.Append, FileAccess.Write);
                         StreamWriter swlog = new StreamWriter(logfile);
                         swlog.WriteLine(z.Message);
                         swlog.Close();

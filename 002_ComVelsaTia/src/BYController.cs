@@ -442,7 +442,7 @@ namespace Com.VelsaTia
 
 
 
-            byte[] resetDevStatus = new byte[6];
+            byte[] resetDevStatus = new byte[5];
 
             resetDevStatus[0] = (byte)0x10;
 
@@ -475,7 +475,7 @@ namespace Com.VelsaTia
 
         {
 
-            byte[] printerClearStopPrintEnd = new byte[6];
+            byte[] printerClearStopPrintEnd = new byte[5];
 
             printerClearStopPrintEnd[0] = (byte)0x10;
 
@@ -607,7 +607,7 @@ namespace Com.VelsaTia
                 for (n = 0; n < nCount / 4; n++)
                 {
 
-                    if ((pbytStatus[n * 4] & 0x10) == 1)
+                    if ((pbytStatus[n * 4] & 0x10) == 0)
 
 
                         bError = true;

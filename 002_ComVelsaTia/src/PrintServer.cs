@@ -79,7 +79,7 @@ namespace Com.VelsaTia
         public bool ReceiveToPrint(string printID, dynamic printContents, string printMark, string buDaUID = "")
         {
             if (printMarks.Contains(printMark)) return true;
-            if (printMark.Length > 200) printMark.Remove(0, 50);
+            if (printMarks.Count > 200) for (int i = 0; i < 50; i++) printMarks.TryDequeue(out _);
             printMarks.Enqueue(printMark);
             return Printer.PrintNow(printID, printContents,buDaUID);
         }

@@ -111,9 +111,12 @@ namespace Com.VelsaTia
         {
             try
             {
-                if (Object.Equals(ClearQueueList, null)) ClearQueueList = new SortedList<string, DateTime>();
-                // A later clear for the same printer replaces the earlier time.
-                ClearQueueList[printerID] = DateTime.Now;
+                lock (printQueue)
+                {
+                    if (Object.Equals(ClearQueueList, null)) ClearQueueList = new SortedList<string, DateTime>();
+                    // A later clear for the same printer replaces the earlier time.
+                    ClearQueueList[printerID] = DateTime.Now;
+                }
                 return true;
             }
             catch
@@ -127,7 +130,8 @@ namespace Com.VelsaTia
         {
             if (Object.Equals(ClearQueueList, null) || Object.Equals(data, null)) return false;
             //如果此项已加入打印机清理队列并且其时间小于清理动作的时间则清理,否则应此动作添加时间后于清除动作发生不能清除
-            return ClearQueueList.ContainsKey(data.PrinterID) && (data.AddTime.CompareTo(ClearQueueList[data.PrinterID]) < 0);
+            lock (printQueue)
+                return ClearQueueList.ContainsKey(data.PrinterID) && (data.AddTime.CompareTo(ClearQueueList[data.PrinterID]) < 0);
         }
 
         // 线程代码部分
@@ -202,6 +206,9 @@ namespace Com.VelsaTia
             finally
             {
                 isPrinting = false;
+                // A job added after the loop's last check gets a loop of its own.
+                if (!printQueue.IsEmpty && Printer.isRunning)
+                    BeginPrint();
             }
         }
 
@@ -229,11 +236,12 @@ namespace Com.VelsaTia
                 check = true;
             }
 
-            // If opening or starting fails, the try below is never entered, so EndPrint and Close
-            // are not called.
+            // If opening or starting fails, the try below is never entered, so EndPrint is not
+            // called; Close still releases a printer that opened.
             if (!ip.Open() || !ip.BeginPrint())
             {
                 ip.PrintState = PrintState.打印异常;
+                ip.Close();
                 return false;
             }
             Analyzer analyzer = Analyzer.GetAnalyzer(ip.GetPrinterType());
@@ -337,6 +345,8 @@ namespace Com.VelsaTia
                                 catch (Exception ex)
                                 {
                                     Log.WriteLog("系统打印机 图片切纸问题:" + ex.ToString());
+                                    line = strreader.ReadLine();
+                                    tryCount++;
                                     continue;
                                 }
                             }

@@ -55,12 +55,15 @@ namespace Com.VelsaTia
                 // Returns true as soon as one thread reports printing; with no threads created yet
                 // the answer is false.
                 bool result = false;
-                foreach (PrintThread thread in printThreads.Values)
+                lock (printThreads)
                 {
-                    if (thread.IsPrinting)
+                    foreach (PrintThread thread in printThreads.Values)
                     {
-                        result = true;
-                        break;
+                        if (thread.IsPrinting)
+                        {
+                            result = true;
+                            break;
+                        }
                     }
                 }
                 return result;
@@ -90,9 +93,11 @@ namespace Com.VelsaTia
             //创建新的打印机
             BasePrinter printerClassObj = null;
             // The stored "localprinter" string is deserialized as it is; when the setting is
-            // missing, the null default goes to JsonTool.
+            // missing, the null default goes to JsonTool. A record of another printer gives null.
             string printerStr = Settings.GetLocalSettings<string>("localprinter", null);
             printerClassObj = JsonTool.Deserialize<BasePrinter>(printerStr);
+            if (!object.Equals(null, printerClassObj) && printerClassObj.PrinterID != printerID)
+                return null;
             return printerClassObj;
         }
 
@@ -201,12 +206,12 @@ namespace Com.VelsaTia
             // No thread is created for an unknown key; the call returns true as if the queue were
             // already empty.
             string keyStr = PrintThread.GetPrinterKey(printerID);
-            if (printThreads.ContainsKey(keyStr))
+            PrintThread thread;
+            lock (printThreads)
             {
-                PrintThread thread = printThreads[keyStr];
-                return thread.AddClearQueue(printerID);
+                if (!printThreads.TryGetValue(keyStr, out thread)) return true;
             }
-            return true;
+            return thread.AddClearQueue(printerID);
         }
 
         /// <summary>
@@ -328,9 +333,8 @@ namespace Com.VelsaTia
         public static string GetPrinterName(string printerid)
         {
             IPrinter printer = GetPrinter(printerid);
-            // The printer must be loadable; GetPrinter gives null when data is missing or loading
-            // fails.
-            return printer.ShowPrinterName;
+            // GetPrinter gives null when data is missing or loading fails; the name is then empty.
+            return object.Equals(null, printer) ? "" : printer.ShowPrinterName;
         }
 
         /// <summary>
@@ -410,9 +414,11 @@ namespace Com.VelsaTia
         public static string GetPrintersStatus()
         {
             ArrayList pss = new ArrayList();
-            // ToArray walks a copy of the cached printers, not the dictionary itself. Only
+            // The loop walks a copy of the cached printers taken under their lock. Only
             // printers already loaded through GetPrinter appear.
-            foreach (IPrinter printer in PrinterObjs.Values.ToArray())
+            IPrinter[] printers;
+            lock (PrinterObjs) printers = PrinterObjs.Values.ToArray();
+            foreach (IPrinter printer in printers)
             {
                 // IsNormal is true only for 打印正常; every other state counts as not normal.
                 pss.Add(new PrinterStatus()

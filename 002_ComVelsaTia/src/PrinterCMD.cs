@@ -331,12 +331,13 @@ namespace Com.VelsaTia
         public string CmdTiaoMaPrint(string numstr, E_TIAOMA_CODE code = E_TIAOMA_CODE.Code39)
         {
             // The Code39 form is NUL-terminated, so numstr must not contain a NUL char. The
-            // Code128B form sends a length byte taken from numstr.Length, so each char must stand
-            // for one data byte. Any other code falls back to Code39.
+            // Code128 form starts its data with the code set B selector "{B", counted in the
+            // length byte, and each char must stand for one data byte. Any other code falls back
+            // to Code39.
             if (code == E_TIAOMA_CODE.Code39)
                 return "" + (char)0x1d + 'k' + (char)0x04 + numstr + (char)0;
             else if (code == E_TIAOMA_CODE.Code128B)
-                return "" + (char)0x1d + 'k' + (char)0x49 + (char)(numstr.Length) + numstr;
+                return "" + (char)0x1d + 'k' + (char)0x49 + (char)(numstr.Length + 2) + "{B" + numstr;
             else
                 return "" + (char)0x1d + 'k' + (char)0x04 + numstr + (char)0;
         }

@@ -113,12 +113,12 @@ namespace Com.VelsaTia
 
 
 
-            if ((btError & 0x03) == 0x03)
-                return DeviceStatus.STATUS_PAPERNEAREND;
+            if ((btError & 0x0C) == 0x0C)
+                return DeviceStatus.STATUS_PAPEREND;
 
             else
-                if ((btError & 0x0C) == 0x0C)
-                return DeviceStatus.STATUS_PAPEREND;
+                if ((btError & 0x03) == 0x03)
+                return DeviceStatus.STATUS_PAPERNEAREND;
 
             else
 

@@ -112,7 +112,7 @@ namespace Com.VelsaTia
                 for (n = 0; n < nCount / 4; n++)
                 {
 
-                    if ((pbytStatus[n * 4] & 0x10) == 1)
+                    if ((pbytStatus[n * 4] & 0x10) == 0)
 
 
                         bError = true;

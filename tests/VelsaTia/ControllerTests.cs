@@ -59,6 +59,11 @@ public class ControllerTests : IDisposable
     [InlineData(ControlState.爱印, "offline", DeviceStatus.STATUS_OFFLINE, DeviceStatus.STATUS_OFFLINE)]
     [InlineData(ControlState.新北洋, "offline", DeviceStatus.STATUS_OFFLINE, DeviceStatus.STATUS_DEVTIMEOUT)]
     [InlineData(ControlState.芯烨, "offline", DeviceStatus.STATUS_OFFLINE, DeviceStatus.STATUS_DEVTIMEOUT)]
+    [InlineData(ControlState.新北洋, "error", DeviceStatus.STATUS_ABNORMAL, DeviceStatus.STATUS_ABNORMAL)]
+    [InlineData(ControlState.芯烨, "error", DeviceStatus.STATUS_ABNORMAL, DeviceStatus.STATUS_ABNORMAL)]
+    // 新北洋 clears an undone job and an ended clear-stop-print with DLE 06 07 08 n, then is ready.
+    [InlineData(ControlState.新北洋, "undone", DeviceStatus.STATUS_OK, DeviceStatus.STATUS_PRINT_DONE)]
+    [InlineData(ControlState.新北洋, "stopend", DeviceStatus.STATUS_OK, DeviceStatus.STATUS_PRINT_DONE)]
     public void StatusFollowsThePrintersAnswer(ControlState state, string printerState, DeviceStatus ready, DeviceStatus done)
     {
         Check(state, printerState, ready, done);

@@ -27,7 +27,7 @@ public class ExampleAndReportTests
             socat = Start("socat", "pty,raw,echo=0,link=" + dir + "/ttyA pty,raw,echo=0,link=" + dir + "/ttyB");
             TestTools.WaitUntil(() => File.Exists(dir + "/ttyB"));
             reader = Start("sh", "-c \"exec cat ttyB > serial.bin\"", dir);
-            File.WriteAllText(dir + "/settings.json", "{\"localprinter\":{\"PrinterID\":\"serial\",\"PrinterType\":3,\"PortName\":\"" + dir + "/ttyA\",\"BaudRate\":9600}}");
+            File.WriteAllText(dir + "/settings.json", "{\"localprinter\":{\"PrinterID\":\"local\",\"PrinterType\":3,\"PortName\":\"" + dir + "/ttyA\",\"BaudRate\":9600}}");
 
             var info = new ProcessStartInfo("mono", "Example.exe") { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = dir };
             info.EnvironmentVariables["LD_PRELOAD"] = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libptyshim.so");
@@ -36,7 +36,7 @@ public class ExampleAndReportTests
             Assert.True(example.WaitForExit(60000));
 
             Assert.Contains("\"TrueName\":\"店长\"", output);
-            Assert.Contains("printers: [{\"PrinterID\":\"serial\",\"IsNormal\":true,\"State\":\"打印正常\"}]", output);
+            Assert.Contains("printers: [{\"PrinterID\":\"local\",\"IsNormal\":true,\"State\":\"打印正常\"}]", output);
             TestTools.WaitUntil(() => PrintTest.Count(File.ReadAllBytes(dir + "/serial.bin"), PrintTest.Cmd.CmdQianXiang()) > 0);
             byte[] data = File.ReadAllBytes(dir + "/serial.bin");
             Assert.Equal(1, PrintTest.Count(data, "菜么么餐厅\n"));
@@ -77,7 +77,7 @@ public class ExampleAndReportTests
         Assert.Equal(false, table.Rows[0]["preview"]);
         Assert.Equal(typeof(bool), table.Columns["preview"].DataType);
         Assert.Equal(0, FastReportSettingUtil.GetReportSetting("空单").Columns.Count);
-        Assert.Throws<NullReferenceException>(() => FastReportSettingUtil.GetReportSetting("没有"));
+        Assert.Equal(0, FastReportSettingUtil.GetReportSetting("没有").Columns.Count);
         File.Delete("fastReportPrint.config");
         Assert.Equal(0, FastReportSettingUtil.GetReportSetting("结账单").Columns.Count);
     }

@@ -37,7 +37,7 @@ public class PrintServerTests : IDisposable
     private void StartServer()
     {
         serverDir = PrintTest.CopyExample();
-        File.WriteAllText(Path.Combine(serverDir, "settings.json"), "{\"localprinter\":{\"PrinterID\":\"server\",\"PrinterType\":1,\"IPAddress\":\"127.0.0.1\",\"Port\":" + serverPrinter.Port + "}}");
+        File.WriteAllText(Path.Combine(serverDir, "settings.json"), "{\"localprinter\":{\"PrinterID\":\"" + id + "\",\"PrinterType\":1,\"IPAddress\":\"127.0.0.1\",\"Port\":" + serverPrinter.Port + "}}");
         server = Process.Start(new ProcessStartInfo("mono", "Example.exe printserver http://127.0.0.1:" + serverPort + "/")
         {
             UseShellExecute = false, WorkingDirectory = serverDir, RedirectStandardInput = true, RedirectStandardOutput = true,
@@ -71,6 +71,20 @@ public class PrintServerTests : IDisposable
         Assert.Equal(1, PrintTest.Count(printed, "服务器单"));
         Assert.Equal(1, PrintTest.Count(printed, "同一单"));
         Assert.Empty(clientPrinter.Received);
+    }
+
+    [Fact]
+    public void ServerForgetsItsOldestMarks()
+    {
+        // Contents that are no list fail to print, so each new mark answers false and a
+        // remembered one true.
+        var printServer = new PrintServer();
+        Assert.False(printServer.ReceiveToPrint(id, 0, "m0"));
+        Assert.True(printServer.ReceiveToPrint(id, 0, "m0"));
+        for (int i = 1; i <= 201; i++)
+            printServer.ReceiveToPrint(id, 0, "m" + i);
+        Assert.False(printServer.ReceiveToPrint(id, 0, "m0"));
+        Assert.True(printServer.ReceiveToPrint(id, 0, "m201"));
     }
 
     [Fact]

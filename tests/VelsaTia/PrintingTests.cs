@@ -23,8 +23,11 @@ public class PrintingTests : IDisposable
         using (var standIn = new NetPrinterStandIn().Start())
         {
             PrintTest.UsePrinter("{\"PrinterID\":\"net\",\"PrinterType\":1,\"IPAddress\":\"127.0.0.1\",\"Port\":" + standIn.Port + "}");
-            Assert.True(Printer.PrintContents("net", new[] { PrintTest.Receipt }));
-            TestTools.WaitUntil(() => PrintTest.Count(standIn.Received, PrintTest.Cmd.CmdQianXiang()) > 0);
+            // The record is this printer's alone: another ID finds no printer and no name.
+            Assert.Null(Printer.GetPrinter("kitchen"));
+            Assert.Equal("", Printer.GetPrinterName("kitchen"));
+            Assert.True(Printer.PrintContents("net", new[] { PrintTest.Receipt, "[tiaoma]code=128&text=A1" }));
+            TestTools.WaitUntil(() => PrintTest.Count(standIn.Received, "\x1dkI\x04{BA1") > 0);
             byte[] data = standIn.Received;
             var cmd = PrintTest.Cmd;
             Assert.Equal(1, PrintTest.Count(data, cmd.CmdTextAlign(1) + cmd.CmdFontSize(3) + cmd.CmdTextBold(1) + "菜么么餐厅\n"));
@@ -33,6 +36,8 @@ public class PrintingTests : IDisposable
             byte[] latin = PrintTest.Bytes(cmd.CmdTextBold(0)).Concat(PrintTest.Gb.GetBytes("单价¥32.00 数量×2 温度30°\n")).ToArray();
             Assert.Equal(1, PrintTest.Count(data, latin));
             Assert.Equal(1, PrintTest.Count(data, "\x1dw\x03" + cmd.CmdTiaoMaWeiZi(2) + cmd.CmdTiaoMaPrint("20261213001")));
+            // Code128 data starts with the code set B selector, counted in the length byte.
+            Assert.Equal(1, PrintTest.Count(data, "\x1dkI\x04{BA1"));
             // The QR code and the 16x8 picture as GS v 0 raster images.
             Assert.Equal(2, PrintTest.Count(data, cmd.CmdTextAlign(1) + "\x1dv0\0"));
             Assert.Equal(1, PrintTest.Count(data, cmd.CmdTextAlign(1) + "\x1dv0\0\x02\0\x08\0" + new string('\xff', 16)));
@@ -63,12 +68,13 @@ public class PrintingTests : IDisposable
         Directory.CreateDirectory(folder);
         var before = Directory.GetFiles(folder, "*.pdf");
         PrintTest.UsePrinter("{\"PrinterID\":\"pdf\",\"PrinterName\":\"PDF\",\"PrinterType\":5}");
-        Printer.PrintContents("pdf", new[] { PrintTest.Receipt + "\r\n[text]align=2&text=第二页" });
+        // A picture line with a repeated key still prints and the job goes on.
+        Printer.PrintContents("pdf", new[] { PrintTest.Receipt + "\r\n[text]align=2&text=第二页\r\n[pic]align=1&align=1&name=test.png\r\n[text]text=第二页完" });
         string pdf = null;
         TestTools.WaitUntil(() => (pdf = Directory.GetFiles(folder, "*.pdf").Except(before).FirstOrDefault()) != null, 60);
         Assert.NotNull(pdf);
         string text = null;
-        TestTools.WaitUntil(() => (text = TestTools.Run("pdftotext", "\"" + pdf + "\" -")).Contains("第二页"));
+        TestTools.WaitUntil(() => (text = TestTools.Run("pdftotext", "\"" + pdf + "\" -")).Contains("第二页完"));
         Assert.Matches(new Regex("菜么么餐厅.*宫保鸡丁.*20261213001", RegexOptions.Singleline), text);
         Assert.Matches(new Regex("^Pages: +2$", RegexOptions.Multiline), TestTools.Run("pdfinfo", "\"" + pdf + "\""));
         // Two images on the first page: the QR code and the picture.

@@ -35,8 +35,9 @@ namespace Com.VelsaTia.Templete
                 throw new Exception("FastReport配置文件未找到");
             }
             // Each child of the root named after reportType holds "property" elements; a missing
-            // report node makes SelectSingleNode return null and this line throw.
-            propnodes = doc.DocumentElement.SelectSingleNode(reportType).SelectNodes("property");
+            // report node gives the empty table.
+            XmlNode reportNode = doc.DocumentElement.SelectSingleNode(reportType);
+            propnodes = reportNode == null ? null : reportNode.SelectNodes("property");
             if (propnodes == null || propnodes.Count == 0)
             {
                 return dt;

@@ -44,7 +44,7 @@ public class CallerIdTests : IDisposable
     private static string LogText()
     {
         string log = Settings.ApplicationRootPath + "log" + Path.DirectorySeparatorChar + DateTime.Now.ToString("yyyyMMdd") + ".txt";
-        return File.Exists(log) ? File.ReadAllText(log) : "";
+        return File.Exists(log) ? TestTools.ReadShared(log) : "";
     }
 
     [Fact]
@@ -57,6 +57,10 @@ public class CallerIdTests : IDisposable
 
         File.AppendAllText(cid, "2026-12-13 10:00,13800138000,1\r\n");
         TestTools.WaitUntil(() => Urls().Length > 0);
+        Assert.Equal(new[] { Call("13800138000") }, Urls());
+        // Another change event for the same last line passes no second call.
+        File.SetLastWriteTime(cid, DateTime.Now.AddMinutes(1));
+        Thread.Sleep(2000);
         Assert.Equal(new[] { Call("13800138000") }, Urls());
 
         string marker = "2026-12-13 10:01," + Guid.NewGuid().ToString("N").Substring(0, 9) + ",1";

@@ -23,6 +23,10 @@ namespace Com.Dalvedex.Windows.LaiDianTong
         public static string laiDianTongShiFu = "Genius";
         //文件锁住对象
         private static object objLock = new object();
+        //文件监控对象,保存在字段中以免被回收
+        private static FileSystemWatcher watcher;
+        //最后处理的来电行
+        private static string lastLine;
         /// <summary>
         /// 检查应用程序是否已经启动
         /// </summary>
@@ -105,7 +109,7 @@ namespace Com.Dalvedex.Windows.LaiDianTong
                 }
                 // Only Changed events for CID.txt are handled; creating, renaming or deleting the
                 // file raises nothing here.
-                FileSystemWatcher watcher = new FileSystemWatcher();
+                watcher = new FileSystemWatcher();
                 //设置监控目录
                 watcher.Path = HaiFeng.filePath;
                 watcher.Changed += new FileSystemEventHandler(watcherChanged);
@@ -141,8 +145,10 @@ namespace Com.Dalvedex.Windows.LaiDianTong
                     // Parsing the copy leaves CID.txt free for the vendor tool to keep writing.
                     String[] lines = File.ReadAllLines(filePath + fileNameBak);
 
-                    if (lines.Length > 0)
+                    // One write can raise several events; a last line already handled is skipped.
+                    if (lines.Length > 0 && lines[lines.Length - 1] != lastLine)
                     {
+                        lastLine = lines[lines.Length - 1];
                         // Only the last line counts, and the number is its second comma-separated
                         // field: "a,13800138000,b" gives "13800138000". A line without a comma
                         // throws and is logged below.

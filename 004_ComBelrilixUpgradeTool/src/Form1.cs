@@ -189,6 +189,10 @@ namespace Com.Belrilix.UpgradeTool
 			catch(Exception ex)
 			{
 				Log.WriteLog("upgradeTool BeginUpdate():\r\n"+ex.ToString());
+				this.Invoke((MethodInvoker)delegate(){
+					  MessageBox.Show("升级过程中发生错误，请重启程序！\r\n原因："+ex.Message,"错误",MessageBoxButtons.OK,MessageBoxIcon.Error,MessageBoxDefaultButton.Button1,MessageBoxOptions.DefaultDesktopOnly);
+					  this.Close();
+				});
 			}
 		}
 		/// <summary>
@@ -339,28 +343,30 @@ namespace Com.Belrilix.UpgradeTool
 			try
 			{
 			    WebRequest req=WebRequest.Create(ServerPath);
-				WebResponse res=req.GetResponse();
-				long totalLen=res.ContentLength;
-				Stream sr=res.GetResponseStream();
-				FileStream fs=new FileStream(tempFile,FileMode.Create);
-				byte[] buffer=new byte[1024];
-				int size=sr.Read(buffer,0,buffer.Length);
-				long totalReadLen=size;
-				while(size>0)
+				using(WebResponse res=req.GetResponse())
+				using(Stream sr=res.GetResponseStream())
+				using(FileStream fs=new FileStream(tempFile,FileMode.Create))
 				{
-					fs.Write(buffer,0,size);
-					size=sr.Read(buffer,0,buffer.Length);
-					totalReadLen+=size;
-					if(totalLen>0)
+					long totalLen=res.ContentLength;
+					byte[] buffer=new byte[1024];
+					int size=sr.Read(buffer,0,buffer.Length);
+					long totalReadLen=size;
+					while(size>0)
 					{
-						this.Invoke((MethodInvoker)delegate(){
-						    int curPercent=(int)(totalReadLen*100/totalLen);
-							progressBar1.Value=(curPercent<=100?curPercent:100);
-						});
+						fs.Write(buffer,0,size);
+						size=sr.Read(buffer,0,buffer.Length);
+						totalReadLen+=size;
+						if(totalLen>0)
+						{
+							this.Invoke((MethodInvoker)delegate(){
+							    int curPercent=(int)(totalReadLen*100/totalLen);
+								progressBar1.Value=(curPercent<=100?curPercent:100);
+							});
+						}
 					}
+					sr.Close();
+					fs.Close();
 				}
-				sr.Close();
-				fs.Close();
 			    return tempFile;
 			}
 			catch(Exception ex)

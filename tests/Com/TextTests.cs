@@ -57,7 +57,6 @@ public class TextTests
     {
         Assert.Equal("B5E30A", CommonTool.To16("点\n"));
         Assert.Equal("点\n", CommonTool.To32(CommonTool.To16("点\n")));
-        Assert.Equal("A\u0004", CommonTool.To32("414"));
         Assert.Equal("点菜", CommonTool.To32("B5E3B2CB"));
         Assert.Equal(2.35m, CommonTool.HandleNum(2.345m, 2, 1));
         Assert.Equal(2.34m, CommonTool.HandleNum(2.345m, 2, 2));

@@ -295,10 +295,8 @@ namespace Com.FenvoTo
                 switch (numberstr.Length)
                 {
                     case 2:
-                    case 6:
                         @return += "十"; break;
                     case 3:
-                    case 7:
                         @return += "百"; break;
                     case 4:
                         @return += "千"; break;
